@@ -1,0 +1,52 @@
+using PrilaDex.JPK.ApplicationLayer.Domain;
+using System;
+using System.IO;
+
+namespace PrilaDex.JPK.ApplicationLayer.Helpers
+{
+    public class FileHelper
+    {
+        #region Methods
+
+        public static PathCredentials GetPathCredentials(string path)
+        {
+            bool exist = false;
+            bool write = false;
+
+            try
+            {
+                DirectoryInfo di = new DirectoryInfo(path);
+                di.GetAccessControl();
+                exist = true;
+            }
+            catch
+            {
+                // The current principal does not have access to read the specified path  
+            }
+
+            if (exist)
+            {
+                try
+                {
+                    using (FileStream fs = File.Create(Path.Combine(path, "test.txt")))
+                    {
+                        write = true;
+                    }
+                }
+                catch (Exception)
+                {
+                }
+                finally
+                {
+                    if(File.Exists(Path.Combine(path, "test.txt")))
+                    {
+                        File.Delete(Path.Combine(path, "test.txt"));
+                    }
+                }
+            }
+
+            return new PathCredentials(path, exist, write);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,28 @@
+using System.Xml.Serialization;
+using PrilaDex.JPK.ApplicationLayer.Helpers;
+
+namespace PrilaDex.JPK.ApplicationLayer.Schema
+{
+    [XmlRoot(ElementName = "JPK", Namespace = "http://crd.gov.pl/wzor/2021/12/27/11149/")]
+    [EtdNamespace("http://crd.gov.pl/xml/schematy/dziedzinowe/mf/2021/06/08/eD/DefinicjeTypy/")]
+    public class JPK_V7K_2 : JpkXmlBaseDataV7
+    {
+        public JPK_V7K_2()
+        {
+            NaglowekV7.KodFormularza.kodSystemowy = "JPK_V7K (2)";
+            NaglowekV7.KodFormularza.wersjaSchemy = "1-0E";
+            NaglowekV7.KodFormularza.Value = "JPK_VAT";
+            NaglowekV7.WariantFormularza = "2";
+
+            DeklaracjaV7K = new TDeklaracjaV7K();
+
+
+            DeklaracjaV7K.NaglowekDeklV7K.KodFormularzaDekl.Value = "VAT-7K";
+            DeklaracjaV7K.NaglowekDeklV7K.KodFormularzaDekl.kodSystemowy = "VAT-7K (16)";
+            DeklaracjaV7K.NaglowekDeklV7K.KodFormularzaDekl.kodPodatku = "VAT";
+            DeklaracjaV7K.NaglowekDeklV7K.KodFormularzaDekl.rodzajZobowiazania = "Z";
+            DeklaracjaV7K.NaglowekDeklV7K.KodFormularzaDekl.wersjaSchemy = "1-0E";
+            DeklaracjaV7K.NaglowekDeklV7K.WariantFormularzaDekl = "16";
+        }
+    }
+}

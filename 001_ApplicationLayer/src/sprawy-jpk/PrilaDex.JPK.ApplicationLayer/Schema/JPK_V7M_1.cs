@@ -1,0 +1,30 @@
+using System.Xml.Serialization;
+using PrilaDex.JPK.ApplicationLayer.Helpers;
+
+namespace PrilaDex.JPK.ApplicationLayer.Schema
+{
+    [XmlRoot(ElementName = "JPK", Namespace = "http://crd.gov.pl/wzor/2020/05/08/9393/")]
+    [EtdNamespace("http://crd.gov.pl/xml/schematy/dziedzinowe/mf/2020/03/11/eD/DefinicjeTypy/")]
+    public class JPK_V7M_1 : JpkXmlBaseDataV7
+    {
+        public JPK_V7M_1()
+        {
+            NaglowekV7.KodFormularza.kodSystemowy = "JPK_V7M (1)";
+            NaglowekV7.KodFormularza.wersjaSchemy = "1-2E";
+            NaglowekV7.KodFormularza.Value = "JPK_VAT";
+            NaglowekV7.WariantFormularza = "1";
+
+            DeklaracjaV7M = new TDeklaracjaV7M();
+
+
+            DeklaracjaV7M.NaglowekDeklV7M.KodFormularzaDekl.Value = "VAT-7";
+            DeklaracjaV7M.NaglowekDeklV7M.KodFormularzaDekl.kodSystemowy = "VAT-7 (21)";
+            DeklaracjaV7M.NaglowekDeklV7M.KodFormularzaDekl.kodPodatku = "VAT";
+            DeklaracjaV7M.NaglowekDeklV7M.KodFormularzaDekl.rodzajZobowiazania = "Z";
+            DeklaracjaV7M.NaglowekDeklV7M.KodFormularzaDekl.wersjaSchemy = "1-2E";
+            DeklaracjaV7M.NaglowekDeklV7M.WariantFormularzaDekl = "21";
+
+
+        }
+    }
+}
