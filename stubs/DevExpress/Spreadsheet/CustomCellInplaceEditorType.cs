@@ -1,0 +1,11 @@
+// Stand-in for DevExpress.Spreadsheet.CustomCellInplaceEditorType: kinds of in-place editors.
+namespace DevExpress.Spreadsheet
+{
+    public enum CustomCellInplaceEditorType
+    {
+        Custom,
+        ComboBox,
+        CheckBox,
+        DateEdit
+    }
+}
