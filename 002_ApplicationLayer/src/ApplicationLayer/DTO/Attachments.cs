@@ -69,7 +69,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.DTO
                     }
                     newRow[DescriptionColumn] = attachment.Description;
                     newRow[FileNameColumn] = attachment.Name;
-                    newRow[ButtonColumn] = TemplateType.AttachmentButtons;
+                    newRow[ButtonColumn] = TemplateType.AttachmentOperationsElement;
                     this.AttachmentsData[newRow] = attachment;
                 }
             }
@@ -84,7 +84,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.DTO
                 ci.Add(new CellInfo(Definition.Columns[i].Name, newRow,
                     i != this.DescriptionColumn || attachment == null,
                     dc.DataType, null,
-                    i == ButtonColumn ? TemplateType.AttachmentButtons : TemplateType.Default,
+                    i == ButtonColumn ? TemplateType.AttachmentOperationsElement : TemplateType.NoTemplate,
                     xElemRow?.XPath));
             }
             Cells.AddRange(ci);

@@ -54,5 +54,8 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.DTO
         public string SequenceXPath { get; set; }
         public System.Data.DataRow DataRow { get; set; }
         public int ChildOrderNumber { get; set; }
+        public string ParentElement => Parent?.XPath;
+        public string SequenceParent => SequenceXPath;
+        public int RowIndex => DataRow?.Table?.Rows.IndexOf(DataRow) ?? -1;
     }
 }

@@ -621,7 +621,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
                                 columnName = parentRow.ValueContainer + columnName;
                             }
 
-                            var ColumnDataTyp = this.ResolveValueType(ig.ValueGenerator?.Datatype);
+                            var ColumnDataTyp = ResolveValueType(ig.ValueGenerator?.Datatype);
                             this.AddValueToRow(parentRow.DataRow, columnName, xElemtRow.Value, ColumnDataTyp, xPath,
                                 this.GetFormulaFromConfig(xPath, xmlConfig, xsdConfig, currMainElement.Name,
                                     redirectionElementName, this.documentContext.CreationParameters, workContext));
@@ -683,8 +683,8 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
 
                             if (!xElemtRow.HasElements && currMainElement.Table.Columns.Contains(currMainElement.ViewParams.NameOfValueColumn))
                             {
-                                var ColumnDataTyp = this.ResolveValueType(ig.ValueGenerator?.Datatype);
-                                var value = this.TryFixDecimalValue(xElemtRow.Value, ColumnDataTyp);
+                                var ColumnDataTyp = ResolveValueType(ig.ValueGenerator?.Datatype);
+                                var value = TryFixDecimalValue(xElemtRow.Value, ColumnDataTyp);
 
                                 this.AddTextValueToRow(dRow, currMainElement.ViewParams.NameOfValueColumn, value, xPath, ig.IsFixed, ColumnDataTyp,
                                                        this.GetFormulaFromConfig(xPath, xmlConfig, xsdConfig, currMainElement.Name, redirectionElementName, this.documentContext.CreationParameters, workContext));

@@ -64,10 +64,10 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
         XElemRow xrow = mainElement.XRows[i];
         System.Data.DataRow dataRow = xrow.DataRow as System.Data.DataRow;
         XElement xe = xrow.XElem;
-        if (xrow.AdditionalElementType != AdditionalElementType.NoAdditional && xrow.Parent != null)
+        if (xrow.AdditionalElementType != AdditionalElementType.None && xrow.Parent != null)
         {
           string additElemName = xrow.InstElem.QualifiedName.Name;
-          if (xrow.AdditionalElementType == AdditionalElementType.Basic)
+          if (xrow.AdditionalElementType == AdditionalElementType.Basic && xrow.XElem == null)
           {
             xe = XElement.Parse(xmlGen.GetElementXMLText(xrow.InstElem));
             if (xe == null)
@@ -114,7 +114,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
               }
             }
           }
-          else
+          else if (xrow.XElem == null)
           {
             xe = XElement.Parse(xmlGen.GetElementXMLText(xrow.InstElem));
             if (xe == null)
@@ -248,7 +248,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
       if (allFormulas != null && allFormulas.Count() > 0)
       {
         String newRoot = string.Empty;
-        xmlConfigRedirectionService.GetRedirection(string.Empty, out xsdConfigRepository, out newRoot);
+        xmlConfigRedirectionService.GetRedirection(string.Empty, ref xsdConfigRepository, ref newRoot);
         foreach (var formula in allFormulas)
         {
           MainElementData mainElement = mainElements.FirstOrDefault(me => formula.Key.StartsWith(me.XPath));
@@ -260,7 +260,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
             string firstXPathSegment = xpath.Split('/').First(x => !string.IsNullOrWhiteSpace(x));
             firstXPathSegment = firstXPathSegment.RemoveIndexesFromXPath();
             string newRoot2 = string.Empty;
-            xmlConfigRedirectionService.GetRedirection("/" + firstXPathSegment, out xsdrep, out newRoot2);
+            xmlConfigRedirectionService.GetRedirection("/" + firstXPathSegment, ref xsdrep, ref newRoot2);
             string xpath2 = string.IsNullOrEmpty(newRoot2) ? xpath : xpath.Replace(firstXPathSegment, newRoot2);
             xpath2 = xpath2.RemoveIndexesFromXPath();
             string xsdformula = null;

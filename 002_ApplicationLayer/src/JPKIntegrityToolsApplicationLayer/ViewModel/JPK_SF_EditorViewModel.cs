@@ -351,8 +351,8 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
             {
                 loadingData = value;
                 FirePropertyChanged("LoadingData");
-                ReloadXMLCommand.RaiseCanExecuteChanged();
-                SaveXMLCommand.RaiseCanExecuteChanged();
+                ((DevExpress.Mvvm.DelegateCommand)ReloadXMLCommand).RaiseCanExecuteChanged();
+                ((DevExpress.Mvvm.DelegateCommand)SaveXMLCommand).RaiseCanExecuteChanged();
             }
         }
 

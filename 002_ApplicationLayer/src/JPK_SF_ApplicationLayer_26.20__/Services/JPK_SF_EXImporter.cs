@@ -164,7 +164,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Services
                     ElementDescription = string.IsNullOrWhiteSpace(elemName) ? elementParam.ElementName : elemName,
                     ElementName = elementParam.ElementName,
                     Message = $"Brak elementu '{elementParam.ElementPath}' w dokumencie docelowym",
-                    MessageType = JPK_SF_ImportSFResult.MessageTypeMode.Warning
+                    MessageType = JPK_SF_ImportSFResult.MessageTypeMode.ImportError
                 });
 
             }

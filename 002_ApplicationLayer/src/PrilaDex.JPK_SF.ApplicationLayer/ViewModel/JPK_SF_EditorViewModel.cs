@@ -728,6 +728,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
             AddUserDetailsRowCommand = new DelegateCommand<Cell>(AddUserDetailsRowCommandExecuted, (Cell Cell) => true);
             AddOtherDetailsRowCommand = new DelegateCommand<Cell>(AddOtherDetailsRowCommandExecuted, (Cell Cell) => true);
             AddOccurRowCommand = new DelegateCommand<Cell>(AddOccurRowCommandExecuted, (Cell Cell) => true);
+            DeleteDetailsRowCommand = new DelegateCommand<Cell>(DeleteDetailsRowCommandExecuted, CanDeleteDetailsRowCommand);
             ShowPrintOptionsCommand = new DelegateCommand(ShowPrintOptionsCommandExecuted, CanExecuteShowPrintOptionsCommand);
             PrintPreviewCommand = new DelegateCommand(PrintPreviewCommandExecuted, CanExecutePrintPreviewCommand);
             PrintCommand = new DelegateCommand(PrintCommandExecuted, CanExecutePrintCommand);

@@ -1,0 +1,8 @@
+namespace PrilaDex.JPK_SF.Interfaces.Enums
+{
+    public enum WorksheetTableType
+    {
+        Main,
+        Attachments
+    }
+}
