@@ -58,7 +58,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Services
                 XElement xeCfg = null;
                 try
                 {
-                    var configRepo = configRepositoryCache.Get(JPK_SF_FileNameService.GetSchemaConfigName(path));
+                    var configRepo = configRepositoryCache.Get(path);
 
                     xmlConfigRedirectionService.GetRedirection(String.Empty, ref configRepo, ref namespaceOfTasksXsd);
 

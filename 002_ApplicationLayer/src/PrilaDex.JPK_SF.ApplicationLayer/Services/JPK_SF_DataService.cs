@@ -1,4 +1,3 @@
-using PrilaDex.JPK_SF.ApplicationLayer.Helpers;
 using PrilaDex.JPK_SF.Interfaces.DTO;
 using PrilaDex.JPK_SF.Interfaces.Repositories;
 using PrilaDex.JPK_SF.Interfaces.Services;
@@ -118,7 +117,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Services
             var path = JPK_SF_FileNameService.GetSchemaConfigName(_xsdPath);
             try
             {
-                var configRepo = _configRepositoryCache.Get(JPK_SF_FileNameService.GetSchemaConfigName(path));
+                var configRepo = _configRepositoryCache.Get(path);
 
                 string namespaceOfTasksXsd = string.Empty;
                 _xmlConfigRedirectionService.GetRedirection(string.Empty, ref configRepo, ref namespaceOfTasksXsd);

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Xml.Linq;
 using System.Linq;
-using PrilaDex.JPK_SF.ApplicationLayer.Helpers;
 using PrilaDex.JPK_SF.Interfaces.DTO;
 using PrilaDex.JPK_SF.Interfaces.Repositories;
 using PrilaDex.JPK_SF.Interfaces.Services;

@@ -2,7 +2,7 @@ using PrilaDex.JPK_SF.Interfaces.DTO;
 using System;
 using System.Linq;
 
-namespace PrilaDex.JPK_SF.ApplicationLayer.Extensions
+namespace PrilaDex.JPK_SF.Interfaces.Extensions
 {
     public static class EnumExtesions
     {

@@ -14,7 +14,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Services
             if (baseUri != null)
             {
                 string[] splitted = relativeUri.Split('/');
-                relativeUri = Directory.GetParent(defaultPath)?.ToString() + "\\Imports\\" + splitted[splitted.Length - 1];
+                relativeUri = Path.Combine(Directory.GetParent(defaultPath)?.ToString(), "Imports", splitted[splitted.Length - 1]);
             }
 
             return base.ResolveUri(baseUri, relativeUri);

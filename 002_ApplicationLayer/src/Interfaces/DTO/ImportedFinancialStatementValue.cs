@@ -1,0 +1,7 @@
+namespace PrilaDex.JPK_SF.Interfaces.DTO
+{
+    public class ImportedFinancialStatementValue : FinancialStatementValue, ImportedObject
+    {
+        public bool Imported { get; set; }
+    }
+}

@@ -1,0 +1,23 @@
+namespace PrilaDex.JPK_SF.Interfaces.DTO
+{
+    public class JPK_SF_ImportSFResult
+    {
+        public enum MessageTypeMode
+        {
+            Info,
+            Success,
+            Warning,
+            Error,
+            Exception,
+            ImportError
+        }
+
+        public string ElementDescription { get; set; }
+
+        public string ElementName { get; set; }
+
+        public string Message { get; set; }
+
+        public MessageTypeMode MessageType { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace PrilaDex.JPK_SF.Interfaces.Services
+{
+    public interface IXmlInitialDataValidationService
+    {
+        bool IsSameCompany(string xmlPath, string xsdPath);
+    }
+}
