@@ -30,7 +30,7 @@ namespace PrilaDex.JPK_SF.Interfaces.DTO
         public string Choice { get; set; }
 
         /// <summary>
-        /// Nazwa typu schematu, którego wybór dotyczy; pusta dla wyborów ogólnych
+        /// Element zawierający grupę wyboru albo typ schematu, którego wybór dotyczy
         /// </summary>
         public string SchemaParent { get; set; }
     }

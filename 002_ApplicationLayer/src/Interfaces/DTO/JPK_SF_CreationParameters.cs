@@ -101,9 +101,10 @@ namespace PrilaDex.JPK_SF.Interfaces.DTO
                     continue;
                 }
 
+                // wybór w elemencie; wybór podrzędny (ParentChoice) - w elemencie-pozycji wyboru nadrzędnego (Group)
                 foreach (var choice in element.Choices.Where(c => c.SelectedItem != null))
                 {
-                    Choices.Add(new ElementChoice(element.Name, choice.Group, choice.SelectedItem.Name, string.Empty));
+                    Choices.Add(new ElementChoice(element.Name, choice.Group, choice.SelectedItem.Name, choice.ParentChoice == null ? element.Name : choice.Group));
                 }
             }
         }
