@@ -19,6 +19,11 @@ namespace PrilaDex.JPK.ApplicationLayer.Helpers
                 di.GetAccessControl();
                 exist = true;
             }
+            catch (PlatformNotSupportedException)
+            {
+                // no access control lists outside Windows (Mono): the folder only has to exist
+                exist = Directory.Exists(path);
+            }
             catch
             {
                 // The current principal does not have access to read the specified path  

@@ -9,6 +9,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
         string GetApplicationDataSpecialFolder(Environment.SpecialFolder specialFolder);
         String ApplicationFolderPart { get; }
         String WindowsUserApplicationDataFolder { get; }
+        String ApplicationExeFolder { get; }
     }
 
     public interface ISettingsRepository

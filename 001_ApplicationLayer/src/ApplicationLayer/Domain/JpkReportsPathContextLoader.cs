@@ -63,7 +63,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
             {
                 if (!System.IO.Directory.Exists(path))
                     continue;
-                if (!path.EndsWith(@"\Bramka", StringComparison.InvariantCultureIgnoreCase) && System.IO.Directory.GetFiles(path, "*.xml", System.IO.SearchOption.TopDirectoryOnly).Length != 0)
+                if (!path.EndsWith(System.IO.Path.DirectorySeparatorChar + "Bramka", StringComparison.InvariantCultureIgnoreCase) && System.IO.Directory.GetFiles(path, "*.xml", System.IO.SearchOption.TopDirectoryOnly).Length != 0)
                 {
                     try
                     {
@@ -235,18 +235,18 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
             {
                 try
                 {
-                    if (path.EndsWith(@"\Bramka", StringComparison.InvariantCultureIgnoreCase))
+                    if (path.EndsWith(System.IO.Path.DirectorySeparatorChar + "Bramka", StringComparison.InvariantCultureIgnoreCase))
                     {
                         if (bramka)
                         {
-                            var index = path.IndexOf(@"\Bramka", StringComparison.InvariantCultureIgnoreCase);
+                            var index = path.IndexOf(System.IO.Path.DirectorySeparatorChar + "Bramka", StringComparison.InvariantCultureIgnoreCase);
                             output.Add(path.Substring(0, index));
                         }
                         continue;
                     }
                     if (banned.Contains(path))
                         continue;
-                    var subPaths = new HashSet<string>(System.IO.Directory.GetDirectories(path + "\\"), StringComparer.InvariantCultureIgnoreCase);
+                    var subPaths = new HashSet<string>(System.IO.Directory.GetDirectories(path + System.IO.Path.DirectorySeparatorChar), StringComparer.InvariantCultureIgnoreCase);
                     PutOutputFolders(bramka, subPaths);
                     if (!bramka)
                         output.Add(path);
@@ -387,7 +387,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
             repository = module = string.Empty;
             if (!string.IsNullOrEmpty(path))
             {
-                var parts = path.Split(new char[] { '\\' });
+                var parts = path.Split(new char[] { System.IO.Path.DirectorySeparatorChar });
                 if (parts != null && parts.Length >= 2)
                 {
                     repository = MakeValidFileName(parts[parts.Length - 2]);

@@ -49,6 +49,8 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
                 try { ParseSettings(ms, result); SaveSettings(result); }
                 finally { ms.Close(); }
             }
+            else
+                result = GetDefaultSettings();
             return result;
         }
 
@@ -57,7 +59,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
             var result = new SendJpkSettings();
             result.ControlType = ControlType.JPK;
             result.Authorization = AuthorizationType.Qualified;
-            result.DocumentsPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), @"Sage\Jpk");
+            result.DocumentsPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "Sage", "Jpk");
             result.DocumentsPathsArchivalList = new List<ArchivalPath>();
 
             try
@@ -121,7 +123,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
 
         public void CleanupSettings(SendJpkSettings settings)
         {
-            var charsToTrim = new char[] { '\\' };
+            var charsToTrim = new char[] { Path.DirectorySeparatorChar };
 
             if (!string.IsNullOrEmpty(settings.DocumentsPath))
                 settings.DocumentsPath = settings.DocumentsPath.TrimEnd(charsToTrim);

@@ -1,0 +1,17 @@
+using PrilaDex.JPK.ApplicationLayer.Domain;
+
+namespace PrilaDex.JPK.ApplicationLayer.Interface
+{
+    public interface IJpkSettingsService
+    {
+        SendJpkSettings ReadSettings();
+
+        void SaveSettings(SendJpkSettings value);
+
+        SendJpkSettings GetDefaultSettings();
+
+        void AddNewArchivalPath(string newPath);
+
+        void CleanupSettings(SendJpkSettings settings);
+    }
+}
