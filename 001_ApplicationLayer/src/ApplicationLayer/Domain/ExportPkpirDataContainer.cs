@@ -1,9 +1,7 @@
-using PrilaDex.Common.Application.Aspects.Auditing;
 using PrilaDex.Common.Interfaces;
 using System;
 using System.Text;
 using PrilaDex.JPK.ApplicationLayer.Schema;
-using PrilaDex.JPK.ApplicationLayer.Util;
 
 namespace PrilaDex.JPK.ApplicationLayer.Domain
 {
@@ -23,7 +21,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
             this.JpkData.Naglowek.DataDo = parameters.DataDo;
             this.JpkData.Naglowek.KodUrzedu = parameters.KodUrzedu;
             this.JpkData.Naglowek.DomyslnyKodWaluty = "PLN";
-            this.file.SerializeElement<JPKNaglowekV2>(this.JpkData.Naglowek);
+            this.file.SerializeElement<TNaglowek>(this.JpkData.Naglowek);
         }
 
         public override void Add(JPKPodmiot data)

@@ -1,8 +1,5 @@
-using PrilaDex.Common.Application.Aspects.Auditing;
 using PrilaDex.Common.Interfaces;
-using PrilaDex.JPK.ApplicationLayer.Util;
 using PrilaDex.JPK.ApplicationLayer.Schema;
-using PrilaDex.JPK.ApplicationLayer.Properties;
 using PrilaDex.JPK.ApplicationLayer.Serializers;
 using PrilaDex.JPK.ApplicationLayer.Serializers.Models;
 

@@ -1,7 +1,5 @@
-using PrilaDex.Common.Application.Aspects.Auditing;
 using PrilaDex.Common.Interfaces;
 using PrilaDex.JPK.ApplicationLayer.Schema;
-using PrilaDex.JPK.ApplicationLayer.Util;
 using System;
 using System.Linq;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using PrilaDex.Common.Application.Aspects.Auditing;
 using PrilaDex.Common.Interfaces;
-using PrilaDex.JPK.ApplicationLayer.Util;
 using PrilaDex.JPK.ApplicationLayer.Schema;
 
 namespace PrilaDex.JPK.ApplicationLayer.Domain
@@ -22,7 +20,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
             this.JpkData.Naglowek.KodUrzedu = parameters.KodUrzedu;
             this.JpkData.Naglowek.DomyslnyKodWaluty = String.Compare("fc_PLN", parameters.Waluta, true) == 0 ? parameters.Waluta.Remove(0, 3) : parameters.Waluta;
             this.JpkData.NumerRachunku = parameters.NumerRachunku;
-            this.file.SerializeElement<JPKNaglowekV2>(this.JpkData.Naglowek);
+            this.file.SerializeElement<TNaglowek>(this.JpkData.Naglowek);
         }
 
         public override void Add(JPKPodmiot data)

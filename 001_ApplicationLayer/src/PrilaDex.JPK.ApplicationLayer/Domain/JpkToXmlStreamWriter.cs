@@ -95,6 +95,16 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
             }
         }
 
+        public void PrepareElement<T>(T element)
+        {
+            PrepareElement((object)element);
+        }
+
+        public void SerializeElement<T>(T element)
+        {
+            SerializeElement((object)element);
+        }
+
         public void WriteString(string value)
         {
             try

@@ -9,7 +9,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Serializers
 
         protected override void SetSchemaName() => schemaName = $"Schemat_JPK_VAT_{jpkReader.SchemaVersion}";
 
-        protected override void CreateJpkReader(JpkSchemaParams jpkSchemaParams) => jpkReader = new JpkTemplateReader(jpkSchemaParams, "JpkVatTemplate", "JPK_VAT", recent: true);
+        protected override void CreateJpkReader(JpkSchemaParams jpkSchemaParams) => jpkReader = new JpkTemplateReader(jpkSchemaParams, "JpkVatTemplate", "JPK_VAT", readAliases: true);
 
         protected override string GetXmlSchematStructurePath() => "/xsd:schema/xsd:element/xsd:complexType/xsd:sequence/xsd:sequence/xsd:element";
 

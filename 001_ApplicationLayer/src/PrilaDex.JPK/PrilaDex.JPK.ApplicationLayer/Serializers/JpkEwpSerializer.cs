@@ -58,8 +58,8 @@ namespace PrilaDex.JPK.ApplicationLayer.Serializers
             {
                 this.EtdNamespace = etdAttribute.Value;
             }
-            this.ReadSimpleType("ElementarneTypyDanych_4_0", this.etdPrefix);
-            this.ReadSimpleType(this.schemaName, this.tnsPrefix);
+            this.ReadSimpleType("ElementarneTypyDanych_4_0", etdPrefix);
+            this.ReadSimpleType(this.schemaName, tnsPrefix);
             this.ReadNaglowek();
             this.ReadPodmiotEwp();
             this.ReadElements();
@@ -74,7 +74,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Serializers
                     this.Elements["Podmiot"].Elements["AdresPodmiotu"].Elements.Remove("Poczta");
 
                 foreach (var kvp in this.Elements["Podmiot"].Elements["AdresPodmiotu"].Elements)
-                    kvp.Value.Prefix = this.etdPrefix;
+                    kvp.Value.Prefix = etdPrefix;
             }
         }
 

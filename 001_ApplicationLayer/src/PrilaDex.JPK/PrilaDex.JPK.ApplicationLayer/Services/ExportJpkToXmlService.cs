@@ -176,7 +176,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Services
             if (exportParams.Type == ReportType.JPK_VAT && exportParams.Wersja == 3)
             {
                 submittingPurpose = exportParams.Korekta
-                    ? JpkSubmittingPurpose.CorrectionSubmit
+                    ? JpkSubmittingPurpose.Correction
                     : JpkSubmittingPurpose.Submit;
                 if (exportParams.Korekta)
                 {
@@ -381,7 +381,8 @@ namespace PrilaDex.JPK.ApplicationLayer.Services
                         Bufor = parameters.Bufor,
                         ControlType = parameters.ControlType,
                         Waluta = currency,
-                        DateType = parameters.DateType
+                        DateType = parameters.DateType,
+                        Magazyn = parameters.Magazyn
                     });
                 }
             }
