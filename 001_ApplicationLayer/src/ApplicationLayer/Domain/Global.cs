@@ -6,7 +6,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
 {
     public enum AuthorizationType { Unknown = 0, Qualified, AuthorizationData, ePUAP }
 
-    public enum ControlType { [StringValue("")] ControlType_Null, [StringValue("Cykliczna")] JPK, [StringValue("Na żądanie")] JPKAH };
+    public enum ControlType { [StringValue("")] Undefined, [StringValue("Cykliczna")] JPK, [StringValue("Na żądanie")] JPKAH };
 
     public enum DateType { Date_NULL, [StringValue("Data wystawienia")] Issue, [StringValue("Data sprzedaży")] Sale, [StringValue("Data zakupu")] Purchase, [StringValue("Data wpływu")] Receive, [StringValue("Data wejścia do rejestru")] Include }
 

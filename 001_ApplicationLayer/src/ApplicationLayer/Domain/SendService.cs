@@ -57,6 +57,12 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
 
         public static string GetGateUrl(GateType gateType)
         {
+            var gateUrl = ConfigurationManager.AppSettings["JpkGateUrl"]; //np. bramka zastępcza JpkGate na 127.0.0.1
+            if (!string.IsNullOrEmpty(gateUrl))
+            {
+                return gateUrl;
+            }
+
             switch (gateType)
             {
                 case GateType.MF:
@@ -928,7 +934,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
                     OrdinalNumber = i + 1,
                     ContentLength = (int)new FileInfo(jpkSplitedFiles[i]).Length,
                     FileName = Path.GetFileName(jpkSplitedFiles[i]),
-                    HashValue = new FileSignatureTypeHashValue()
+                    HashValue = new HashValueMD5Type()
                     {
                         Value = ToBase64(CryptographyHelper.GetMD5(jpkSplitedFiles[i]))
                     }
@@ -942,7 +948,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
 
         public static string Serialize(object obj)
         {
-            using (var writer = new StringWriterUTF8())
+            using (var writer = new Utf8StringWriter())
             {
                 XmlSerializer xmlSerializer = new XmlSerializer(obj.GetType());
                 xmlSerializer.Serialize(writer, obj);

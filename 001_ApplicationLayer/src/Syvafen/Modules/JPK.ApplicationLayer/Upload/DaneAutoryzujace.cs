@@ -1,4 +1,3 @@
-using PrilaDex.Common.Interfaces.Core;
 using PrilaDex.JPK.ApplicationLayer.Interface;
 using System;
 using System.Xml.Serialization;

@@ -1,0 +1,11 @@
+using System.Xml.Serialization;
+
+namespace PrilaDex.JPK.ApplicationLayer.Upload
+{
+    [System.Serializable]
+    [XmlType(Namespace = "http://e-dokumenty.mf.gov.pl")]
+    public class ArrayOfDocumentType
+    {
+        public ArrayOfDocumentTypeDocument Document { get; set; }
+    }
+}
