@@ -38,6 +38,11 @@ namespace JpkExample
                 Type = ReportType.JPK_KR, DataOd = new DateTime(2024, 1, 1), DataDo = new DateTime(2024, 12, 31),
                 KodUrzedu = "1471", NazwaSystemu = "JpkExample", Folder = folder, ControlType = ControlType.JPKAH
             });
+            service.ExportJpkReportToXml(new JpkExportParams
+            {
+                Type = ReportType.JPK_VAT, DataOd = new DateTime(2018, 3, 1), DataDo = new DateTime(2018, 3, 31),
+                KodUrzedu = "1471", NazwaSystemu = "JpkExample", Folder = folder
+            });
         }
 
         private static JPKPodmiot Podmiot() => new JPKPodmiot
@@ -62,6 +67,11 @@ namespace JpkExample
                 container.SetLastField();
                 container.Add(new JpkV7SprzedazWiersz { NrKontrahenta = "1132304965", NazwaKontrahenta = "Klient S.A.", DowodSprzedazy = "FV/1/2024", DataWystawienia = new DateTime(2024, 1, 10), DataSprzedazy = new DateTime(2024, 1, 10), NettoPodstawowa = 1000m, VatPodstawowa = 230m });
                 container.Add(new JpkV7ZakupWiersz { NrDostawcy = "7740001454", NazwaDostawcy = "Dostawca Sp. z o.o.", DowodZakupu = "F/77/2024", DataZakupu = new DateTime(2024, 1, 12), NettoTowaryUslugi = 200m, VatTowaryUslugi = 46m });
+            }
+            else if (parameters.Type == ReportType.JPK_VAT)
+            {
+                container.Add(new JPKSprzedazWiersz { NrKontrahenta = "1132304965", NazwaNabywcy = "Klient S.A.", AdresNabywcy = "Warszawa, Prosta 2", NrDokumentu = "FV/3/2018", DataWystawienia = new DateTime(2018, 3, 9), NettoPodstawowa = 1000m, VatPodstawowa = 230m });
+                container.Add(new JPKZakupWiersz { NrIdWystawcy = "7740001454", NazwaWystawcy = "Dostawca Sp. z o.o.", AdresWystawcy = "Plock, Chemikow 7", NrFaktury = "F/21/2018", DataZakupu = new DateTime(2018, 3, 12), NettoTowaryUslugi = 200m, VatTowaryUslugi = 46m });
             }
             else
             {
