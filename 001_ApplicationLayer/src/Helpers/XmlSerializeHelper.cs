@@ -5,6 +5,8 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Xml;
+using System.Xml.Linq;
+using System.Xml.Schema;
 using System.Xml.Serialization;
 
 namespace PrilaDex.JPK.ApplicationLayer.Helpers
@@ -13,7 +15,8 @@ namespace PrilaDex.JPK.ApplicationLayer.Helpers
     {
         public static Encoding DefaultEncoding = Encoding.UTF8;
 
-        public static string SerializeToXml<T>(T obj, bool omitXmlDeclaration = false) where T : class
+        /// <param name="removeNullProperties">usuwa elementy pustych wartości (xsi:nil) i zwraca sam element, bez deklaracji XML</param>
+        public static string SerializeToXml<T>(T obj, bool omitXmlDeclaration = false, bool removeNullProperties = false) where T : class
         {
             try
             {
@@ -24,6 +27,13 @@ namespace PrilaDex.JPK.ApplicationLayer.Helpers
                     {
                         var xmlSerializer = new XmlSerializer(typeof(T));
                         xmlSerializer.Serialize(xmlWriter, obj);
+                    }
+
+                    if (removeNullProperties)
+                    {
+                        XDocument document = XDocument.Parse(textWriter.ToString());
+                        document.Descendants().Where(e => (string)e.Attribute(XName.Get("nil", XmlSchema.InstanceNamespace)) == "true").Remove();
+                        return document.Root.ToString();
                     }
 
                     return textWriter.ToString();

@@ -1,7 +1,5 @@
 using Newtonsoft.Json;
 using PrilaDex.Common.Application;
-using PrilaDex.Common.Configuration;
-using PrilaDex.Common.Exceptions;
 using PrilaDex.Common.Interfaces;
 using PrilaDex.JPK.ApplicationLayer.Domain;
 using PrilaDex.JPK.ApplicationLayer.Helpers;
@@ -17,12 +15,6 @@ using System.Windows;
 using System.Xml.Serialization;
 using System.Windows.Documents;
 using System.Xml;
-using PrilaDex.Common.Interfaces.DomainEvent;
-using PrilaDex.Common.Interfaces.DomainEvent.Interfaces;
-using PrilaDex.Common.Interfaces.FileDialog.Commands;
-using PrilaDex.Common.Interfaces.FileDialog.Queries;
-using PrilaDex.Common.Interfaces.FileDialog;
-using PrilaDex.App.Interfaces;
 
 namespace PrilaDex.JPK.ApplicationLayer.Services
 {

@@ -1,4 +1,3 @@
-using PrilaDex.Common.Exceptions;
 using PrilaDex.Common.Interfaces;
 using PrilaDex.JPK.ApplicationLayer.Domain;
 using PrilaDex.JPK.ApplicationLayer.Interface;
