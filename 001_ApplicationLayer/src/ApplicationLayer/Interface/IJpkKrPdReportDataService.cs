@@ -20,7 +20,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Interface
 
         ZOiSType GetZOiSType();
 
-        IEnumerable<T> GetZOiS<T>(JpkKrPdExportParams exportParams, ZOiSType zOiSType, WorkingContext workingContext) where T : TZOiSBase;
+        IEnumerable<T> GetZOiS<T>(JpkKrPdExportParams exportParams, ZOiSType zOiSType, WorkingContext workingContext) where T : TZOiSBase, new();
 
         IEnumerable<TDziennik> GetDziennik(JpkKrPdExportParams exportParams, WorkingContext workingContext);
 
