@@ -15,6 +15,7 @@ namespace JpkExample
             Directory.CreateDirectory(folder);
 
             ExportToXmlExample.Run(folder);
+            KrPdExample.Run(folder);
 
             return 0;
         }

@@ -11,6 +11,7 @@ using PrilaDex.Common.Application;
 using PrilaDex.Common.Interfaces;
 using PrilaDex.JPK.ApplicationLayer.Domain;
 using PrilaDex.JPK.ApplicationLayer.Interface;
+using PrilaDex.JPK.ApplicationLayer.Schema;
 using PrilaDex.JPK.ApplicationLayer.Schema.JPK_KR_PD;
 using PrilaDex.JPK.ApplicationLayer.Services;
 using Xunit;
@@ -36,7 +37,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Tests
             public TPodmiot1 GetPodmiot(JpkKrPdExportParams exportParams) => new TPodmiot1
             {
                 IdentyfikatorPodmiotu = new TIdentyfikatorOsobyNiefizycznej { NIP = "5250001009", PelnaNazwa = "Firma Sp. z o.o." },
-                Adres = new TAdres { AdresPol = new TAdresPolski { Wojewodztwo = "mazowieckie", Powiat = "Warszawa", Gmina = "Warszawa", NrDomu = "1", Miejscowosc = "Warszawa", KodPocztowy = "00-001" } },
+                Adres = new TAdres { AdresPol = new TAdresPolski1 { KodKraju = "PL", Wojewodztwo = "mazowieckie", Powiat = "Warszawa", Gmina = "Warszawa", NrDomu = "1", Miejscowosc = "Warszawa", KodPocztowy = "00-001" } },
                 Znacznik_MSSF = 1
             };
 

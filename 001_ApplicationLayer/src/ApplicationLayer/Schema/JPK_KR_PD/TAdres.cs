@@ -1,10 +1,10 @@
 namespace PrilaDex.JPK.ApplicationLayer.Schema.JPK_KR_PD
 {
     /// <summary>
-    /// Adres podatnika
+    /// Adres podatnika (elementy adresu w przestrzeni etd)
     /// </summary>
     public class TAdres
     {
-        public TAdresPolski AdresPol { get; set; }
+        public TAdresPolski1 AdresPol { get; set; }
     }
 }

@@ -8,6 +8,9 @@ namespace PrilaDex.JPK.ApplicationLayer.Schema.JPK_KR_PD
     [XmlRoot(ElementName = "Podmiot1")]
     public class TPodmiot1
     {
+        /// <summary>
+        /// NIP i pełna nazwa (elementy w przestrzeni etd)
+        /// </summary>
         public TIdentyfikatorOsobyNiefizycznej IdentyfikatorPodmiotu { get; set; }
 
         public TAdres Adres { get; set; }
