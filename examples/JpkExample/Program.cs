@@ -16,6 +16,7 @@ namespace JpkExample
 
             ExportToXmlExample.Run(folder);
             KrPdExample.Run(folder);
+            if (args.Length > 1) SendExample.Run(folder, args[1]);
 
             return 0;
         }
