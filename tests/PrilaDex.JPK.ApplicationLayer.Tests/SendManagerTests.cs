@@ -61,9 +61,11 @@ namespace PrilaDex.JPK.ApplicationLayer.Tests
         private readonly ManualResetEventSlim finished = new ManualResetEventSlim();
         private SendFinalizeEventArgs finalized;
         private readonly SendManager manager;
+        private readonly GateFixture fixture;
 
-        public SendManagerTests()
+        public SendManagerTests(GateFixture fixture)
         {
+            this.fixture = fixture;
             Directory.CreateDirectory(folder);
             settings = new Settings(new SendJpkSettings
             {
@@ -208,6 +210,18 @@ namespace PrilaDex.JPK.ApplicationLayer.Tests
             Assert.Equal((short)135, state.Code);
             Assert.Contains("Nieprawidłowe dane autoryzujące", state.Description);
             Assert.Null(record.ReferenceNumber);
+        }
+    
+        [Fact]
+        public void GateAddressAndCertificates_SettingWinsAndEachAddressHasItsOwnKey()
+        {
+            var service = SendService.GetInstance();
+            Assert.Equal(fixture.Gate.Url, SendService.GetGateUrl(GateType.MF));
+            var gateKey = ((RSACryptoServiceProvider)fixture.Gate.Certificate.PublicKey.Key).ExportParameters(false);
+            Assert.Equal(gateKey.Modulus, service.GetRSAParametersForJpkGate(fixture.Gate.Url).Modulus);
+            Assert.NotEqual(gateKey.Modulus, service.GetRSAParametersForJpkGate("https://e-dokumenty.mf.gov.pl/").Modulus);
+            var ex = Assert.Throws<ArgumentException>(() => service.GetRSAParametersForJpkGate("http://127.0.0.1:1/"));
+            Assert.Contains("Brak certyfikatu", ex.Message);
         }
     }
 }
