@@ -1,4 +1,3 @@
-using PrilaDex.Common.Interfaces.Domain;
 using PrilaDex.JPK.ApplicationLayer.Helpers;
 using System;
 
