@@ -8,29 +8,19 @@ using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Schema;
 using System.Xml.XPath;
-using DevExpress.Office.Utils;
 using DevExpress.Spreadsheet;
 using DevExpress.Mvvm;
-using PrilaDex.JPK_SF.Interfaces.ExceptionSD;
-using PrilaDex.JPK_SF.ApplicationLayer.Common;
 using PrilaDex.JPK_SF.ApplicationLayer.DTO;
 using PrilaDex.JPK_SF.ApplicationLayer.Extensions;
-using PrilaDex.JPK_SF.ApplicationLayer.ReportsModels;
-using PrilaDex.JPK_SF.ApplicationLayer.ValidationsFactories;
 using PrilaDex.JPK_SF.ApplicationLayer.XMLGenerator;
 using System.Data;
-using RC = PrilaDex.JPK_SF.ApplicationLayer.DocumentViewModelOld.RC;
 using System.Windows.Input;
-using SAGE.SF.E_deklaracje.Utils.Exceptions;
-using PrilaDex.JPK_SF.ApplicationLayer.SpreadsheetFormula;
 using System.Globalization;
 using PrilaDex.JPK_SF.Interfaces;
 using PrilaDex.JPK_SF.Interfaces.DTO;
 using PrilaDex.JPK_SF.Interfaces.Services;
 using PrilaDex.JPK_SF.Interfaces.Repositories;
 using System.Runtime.Caching;
-using DevExpress.Spreadsheet.Printing;
-using PrilaDex.JPK_SF.ApplicationLayer.LogicPartsOfViewModel;
 
 namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
 {

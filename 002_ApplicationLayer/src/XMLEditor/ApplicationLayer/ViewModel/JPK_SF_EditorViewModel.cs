@@ -225,13 +225,9 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
 			columnXElements = new List<XElement>();
 			mainElementData.XRows.ForEach(delegate (XElemRow x)
 			{
-				if (x.XElem != null && !x.InstElem.IsIterateParent)
+				if (x.XElem != null && x.DataRow != null && mainElementData.Table.Columns.Contains(columnName))
 				{
-					Cell cell = x.InstElem.Cells.Keys.FirstOrDefault((Cell c) => c.ColumnIndex == x.ColumnIndex && c.RowIndex == x.RowIndex);
-					if (cell != null && x.InstElem.Cells[cell].Source.Name == columnName)
-					{
-						columnXElements.Add(x.XElem);
-					}
+					columnXElements.AddRange(x.XElem.Elements().Where((XElement e) => e.Name.LocalName == columnName));
 				}
 			});
 			List<string> optionalInNamespaceNamelist = (from e in columnXElements

@@ -11,9 +11,7 @@ using System.Runtime.Caching;
 using DevExpress.Mvvm;
 using DevExpress.Spreadsheet;
 
-using PrilaDex.JPK_SF.Interfaces.DtoFactory;
 using PrilaDex.JPK_SF.ApplicationLayer.XMLGenerator;
-using PrilaDex.JPK_SF.ApplicationLayer.ChildModel;
 using PrilaDex.JPK_SF.ApplicationLayer.DTO;
 using PrilaDex.JPK_SF.Interfaces.Repositories;
 
