@@ -1,6 +1,5 @@
 using System;
 using PrilaDex.JPK_SF.Interfaces;
-using DevExpress.Mvvm.POCO;
 using DevExpress.Mvvm;
 using PrilaDex.JPK_SF.Interfaces.DTO;
 using System.IO;
