@@ -1,0 +1,241 @@
+using DevExpress.Spreadsheet;
+using PrilaDex.JPK_SF.ApplicationLayer.DTO;
+using PrilaDex.JPK_SF.ApplicationLayer.Services;
+using PrilaDex.JPK_SF.ApplicationLayer.ViewModel;
+using PrilaDex.JPK_SF.Interfaces.DTO;
+using PrilaDex.JPK_SF.Interfaces.Repositories;
+using PrilaDex.JPK_SF.Interfaces.Services;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Xml;
+using System.Xml.Linq;
+using System.Xml.Schema;
+using Xunit;
+
+namespace PrilaDex.JPK_SF.ApplicationLayer.Tests
+{
+    /// <summary>Jobs V1-V8: the statement editor view model driven through its commands, with the view's services played by the test</summary>
+    public class EditorTests : IDisposable, IJPK_SFEditorUIService, IJPK_SF_PrintService, IJPK_SFEditorWorkContext, IJPK_SFAccountingService
+    {
+        private readonly SfReports sf = new SfReports();
+        private readonly JPK_SF_EditorViewModel vm;
+        private readonly List<Exception> errors = new List<Exception>();
+        private readonly List<UserMessage> messages = new List<UserMessage>();
+        private UserResponse answer = UserResponse.Yes;
+
+        public EditorTests()
+        {
+            SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+            vm = new JPK_SF_EditorViewModel(this, sf.DocumentContext, sf.ConfigCache, sf.SchemaSetSource, sf.Redirection, null,
+                new ICompanyDataFormulaRepository[0], new ICalculateFinancialStatementService[0], this, sf.Conversion, sf.SchemaUse,
+                sf.Schemas, sf.Reports, sf.NamespaceConverter, sf.NamesMap);
+            vm.InitializePrinting(this);
+            vm.GetAllFormulas = () => new Dictionary<string, string>();
+            vm.Error += (s, e) => errors.Add(e.GetException());
+            vm.UserMessage += (s, e) => { messages.Add(e.Message); e.UserResponse = answer; };
+        }
+
+        public void Dispose()
+        {
+            vm.Dispose();
+            sf.Dispose();
+        }
+
+        // the view's windows
+        public JPK_SF_CreationResult NewStatement;
+        public JPK_SF_EditingResult ExistingStatement;
+        public string OpenedFile;
+        public string OpenFile(string filter, string defaultExt) => OpenedFile;
+        public string SaveFile(string filter, string defaultExt, string fileName) => null;
+        public JPK_SF_CreationResult CreateNewJPK_SF() => NewStatement;
+        public JPK_SF_EditingResult LoadExistingJPK_SF() => ExistingStatement;
+        public JPK_SF_ImportSFParam ImportExternalJPK_SF(Func<string, string> getMainElementDescription, JPK_SF_CreationParameters creationParameters) => null;
+        public bool ShowJPK_SFProperties(JPK_SF_CreationParameters creationParameters) => true;
+        public IEnumerable<JPK_SF_Attachment> SelectAttachments(bool multiselect) => null;
+        public void PreviewAttachment(JPK_SF_Attachment attachment) { }
+        public void Print() { }
+        public bool CanPrint() => true;
+        public void PrintPreview() { }
+        public bool CanPrintPreview() => true;
+        public void ShowPrintOptions() { }
+        public bool CanShowPrintOptions() => true;
+        public void ShowPageSetup() { }
+        public bool CanShowPageSetup() => true;
+        public bool FetchingFKDataAllowed => false;
+        public IEnumerable<FinancialYear> GetFinancialYears() => new FinancialYear[0];
+        public IEnumerable<RZiSSchema> GetRZiSSchemas(int financialYearId) => new RZiSSchema[0];
+        public IEnumerable<BilansSchema> GetBilansSchemas(int financialYearId) => new BilansSchema[0];
+
+        /// <summary>A new statement written by the creator service, as the parameters dialog would have it written</summary>
+        private string CreateStatement(string file, string version = "1-2")
+        {
+            var cp = new JPK_SF_CreationParameters
+            {
+                XMLFilePath = Path.Combine(sf.Dir, file),
+                XSDFilePath = sf.Xsd(version),
+                CompanyKind = "JednostkaInna",
+                AmountStatus = AmountPresentationStatus.Zloty,
+                AccountingPeriod = new AccountingPeriod { StartDate = new DateTime(2023, 1, 1), EndDate = new DateTime(2023, 12, 31) },
+            };
+            new JPK_SF_CreatorService(sf.ConfigCache, sf.DocumentContext, sf.SchemaSetSource, sf.SchemaUse, this, sf.Redirection).CreateNewXML(cp);
+            return cp.XMLFilePath;
+        }
+
+        private void Run(System.Windows.Input.ICommand command, object parameter = null)
+        {
+            Assert.True(command.CanExecute(parameter));
+            command.Execute(parameter);
+            Assert.True(SpinWait.SpinUntil(() => !vm.LoadingData, 30000));
+        }
+
+        private void Open(string xmlPath)
+        {
+            ExistingStatement = new JPK_SF_EditingResult { XMLFilePath = xmlPath, XSDFilePath = sf.Xsd("1-2") };
+            Run(vm.OpenXMLCommand);
+            Assert.Empty(errors);
+        }
+
+        private MainElementData Main(string name) => vm.MainElements.Single(m => m.Name == name);
+
+        private DataRow Row(string mainElement, string rowName) =>
+            Main(mainElement).XRows.Single(x => x.Name == rowName).DataRow;
+
+        private XDocument Saved() => XDocument.Load(vm.xmlFilePath);
+
+        private static string Text(XDocument doc, params string[] path)
+        {
+            IEnumerable<XElement> elements = new[] { doc.Root };
+            foreach (var step in path)
+                elements = elements.Elements().Where(e => e.Name.LocalName == step);
+            return elements.Single().Value;
+        }
+
+        private List<string> XsdErrors(XDocument doc)
+        {
+            var found = new List<string>();
+            doc.Validate(sf.SchemaSetSource.GetSchemaSet(vm.xsdFilePath), (s, e) => found.Add(e.Message));
+            return found;
+        }
+
+        /// <summary>A worksheet cell of the main element's sheet carrying the cell info the view tagged it with</summary>
+        private static Cell SheetCell(MainElementData main, CellInfo cellInfo)
+        {
+            var sheet = new Worksheet(main.Name) { Tag = main };
+            var cell = sheet[main.Table.Rows.IndexOf(cellInfo.DataRow), 0];
+            cell.Tag = cellInfo;
+            cellInfo.Cell = cell;
+            return cell;
+        }
+
+        private static CellInfo NameCell(MainElementData main, DataRow row) =>
+            main.Cells.First(c => c.DataRow == row && c.Column == main.ViewParams.NameOfNameColumn);
+
+        [Fact]
+        public void V1_Open_FillsMainElements_BrokenFileRaisesError()
+        {
+            Open(CreateStatement("open.xml"));
+
+            Assert.Equal(new[] { "Naglowek", "WprowadzenieDoSprawozdaniaFinansowego", "Bilans", "RZiS", "RachPrzeplywow", "DodatkoweInformacjeIObjasnienia" }, vm.MainElements.Select(m => m.Name));
+            Assert.Equal("2023-12-31", Row("Naglowek", "OkresDo")["Wartosc"]);
+            var bilans = Main("Bilans");
+            Assert.Equal(new[] { "Aktywa", "A. Aktywa_A", "B. Aktywa_B", "Pasywa", "A. Pasywa_A", "B. Pasywa_B" }, bilans.XRows.Select(x => x.NumberWithName));
+            Assert.Equal(typeof(double), bilans.Table.Columns["KwotaA"].DataType);
+            Assert.Equal("=FK.POZ.BIL(\"A.A\")", bilans.Cells.Single(c => c.DataRow == Row("Bilans", "Aktywa_A") && c.Column == "KwotaA").Formula);
+            var choice = Main("WprowadzenieDoSprawozdaniaFinansowego").ChoiceParents.Single();
+            Assert.Equal(new[] { ("NIP", true), ("KRS", false) }, choice.ChoiceElements.Select(c => (c.InstElem.QualifiedName.Name, c.Selected)));
+            Assert.True(vm.IsDataLoaded);
+
+            var broken = Path.Combine(sf.Dir, "broken.xml");
+            File.WriteAllText(broken, "<tns:JednostkaInnaWZlotych");
+            File.Copy(broken.Replace("broken", "open") + ".cfg", broken + ".cfg");
+            ExistingStatement = new JPK_SF_EditingResult { XMLFilePath = broken, XSDFilePath = sf.Xsd("1-2") };
+            Run(vm.OpenXMLCommand);
+            Assert.IsType<XmlException>(errors.Single());
+            Assert.Null(vm.XmlDoc);
+        }
+
+        [Fact]
+        public void V2_New_And_Reload()
+        {
+            NewStatement = new JPK_SF_CreationResult { XMLFilePath = CreateStatement("new.xml"), XSDFilePath = sf.Xsd("1-2") };
+            Run(vm.NewXMLCommand);
+            Assert.True(vm.IsNewDocument);
+            Row("Bilans", "Aktywa")["KwotaA"] = 5.0;
+
+            answer = UserResponse.OK;
+            Run(vm.ReloadXMLCommand);
+            Assert.Equal(MessageType.Warning, messages.Single().Type);
+            Assert.False(vm.IsNewDocument);
+            Assert.Equal(0.0, Row("Bilans", "Aktywa")["KwotaA"]);
+
+            var ended = false;
+            vm.ReloadActionEnd += (s, e) => ended = true;
+            Row("Bilans", "Aktywa")["KwotaA"] = 5.0;
+            vm.ReloadData();
+            Assert.True(SpinWait.SpinUntil(() => ended, 30000));
+            Assert.Equal(0.0, Row("Bilans", "Aktywa")["KwotaA"]);
+            Assert.Empty(errors);
+        }
+
+        [Fact]
+        public void V4_Save_KeepsDecimalValue_RemovesEmptyOptionalElement_AndValidates()
+        {
+            Open(CreateStatement("save.xml"));
+            Row("Bilans", "Aktywa_A")["KwotaA"] = 1234.5;
+            Row("WprowadzenieDoSprawozdaniaFinansowego", "P_2")["Wartosc"] = "";
+            var validated = 0;
+            vm.XmlValidated += (s, r) => validated++;
+
+            Run(vm.SaveXMLCommand);
+
+            var doc = Saved();
+            Assert.Equal("1234.50", Text(doc, "Bilans", "Aktywa", "Aktywa_A", "KwotaA"));
+            Assert.DoesNotContain(doc.Descendants(), e => e.Name.LocalName == "P_2");
+            Assert.Equal(MessageType.Question, messages.Single().Type);
+            Assert.Empty(XsdErrors(doc));
+            Assert.Equal(0, validated);
+            Assert.Empty(errors);
+        }
+
+        [Fact]
+        public void V4_ValidateWithXsd_ReportsInvalidValue()
+        {
+            Open(CreateStatement("invalid.xml"));
+            var nip = Row("WprowadzenieDoSprawozdaniaFinansowego", "NIP");
+            nip["Wartosc"] = "12-34";
+            XmlValidationResults results = null;
+            vm.XmlValidated += (s, r) => results = r;
+
+            Run(vm.ValidateWithXsdCommand);
+
+            var result = Assert.Single(results);
+            Assert.Equal(XmlSeverityType.Error, result.ValidationEventResult.Severity);
+            Assert.Same(nip, result.XElementRow.DataRow);
+            Assert.False(results.BeforeSaveValidation);
+        }
+
+        [Fact]
+        public void V4_ConvertAndSave_1_0_To_1_2()
+        {
+            var path = CreateStatement("old.xml", "1-0");
+            ExistingStatement = new JPK_SF_EditingResult { XMLFilePath = path, XSDFilePath = sf.Xsd("1-0") };
+            Run(vm.OpenXMLCommand);
+            Row("Bilans", "Aktywa_B")["KwotaB"] = 42.0;
+
+            Run(vm.ConvertAndSaveXMLCommand);
+
+            Assert.Empty(errors);
+            var doc = XDocument.Load(path);
+            Assert.Equal("urn:jpk-sf:JednostkaInnaWZlotych:1-2", doc.Root.Name.NamespaceName);
+            Assert.Equal("1-2", doc.Root.Descendants().First(e => e.Name.LocalName == "KodSprawozdania").Attribute("wersjaSchemy").Value);
+            Assert.Equal("42.00", Text(doc, "Bilans", "Aktywa", "Aktywa_B", "KwotaB"));
+            Assert.Equal(sf.Xsd("1-2"), vm.xsdFilePath);
+            Assert.Equal("1-2", vm.version);
+            Assert.Equal(42.0, Row("Bilans", "Aktywa_B")["KwotaB"]);
+        }
+    }
+}
