@@ -237,5 +237,59 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Tests
             Assert.Equal("1-2", vm.version);
             Assert.Equal(42.0, Row("Bilans", "Aktywa_B")["KwotaB"]);
         }
+        [Fact]
+        public void V3_AddAndDeleteDetailsRow_SeenInSavedXml()
+        {
+            Open(CreateStatement("details.xml"));
+            var bilans = Main("Bilans");
+            var inserted = new List<(int, int)>();
+            vm.ElementInserting += (me, sheet, from, to, copy) => inserted.Add((from, to));
+
+            Run(vm.AddBasicDetailsRowCommand, SheetCell(bilans, NameCell(bilans, Row("Bilans", "Aktywa_A"))));
+
+            var detail = bilans.XRows.Single(x => x.AdditionalElementType == AdditionalElementType.Basic);
+            Assert.Equal(bilans.XRows.IndexOf(bilans.XRows.Single(x => x.Name == "Aktywa_A")) + 1, bilans.XRows.IndexOf(detail));
+            Assert.Equal(new[] { (2, 2) }, inserted);
+            detail.DataRow["Nazwa"] = "Środki trwałe";
+            detail.DataRow["KwotaA"] = 100.5;
+            detail.DataRow["KwotaB"] = 80.0;
+            Run(vm.SaveXMLCommand);
+            Run(vm.SaveXMLCommand);
+
+            var doc = Saved();
+            Assert.Equal("Środki trwałe", Text(doc, "Bilans", "Aktywa", "Aktywa_A", "PozycjaUszczegolawiajaca", "NazwaPozycji"));
+            Assert.Equal("100.50", Text(doc, "Bilans", "Aktywa", "Aktywa_A", "PozycjaUszczegolawiajaca", "KwotyPozycji", "KwotaA"));
+            Assert.Empty(XsdErrors(doc));
+
+            var deleteCell = SheetCell(bilans, bilans.Cells.OfType<RowActionsCellInfo>().Single(c => c.DataRow == detail.DataRow));
+            deleteCell.RowInfo = new RowInfo { ParentElement = detail.XPath, LastChild = bilans.XRows.Single(x => x.Name == "Aktywa_B").XPath };
+            Run(vm.DeleteDetailsRowCommand, deleteCell);
+            Run(vm.SaveXMLCommand);
+
+            Assert.DoesNotContain(detail, bilans.XRows);
+            Assert.Equal(6, bilans.Table.Rows.Count);
+            Assert.DoesNotContain(Saved().Descendants(), e => e.Name.LocalName == "PozycjaUszczegolawiajaca");
+            Assert.Empty(errors);
+        }
+        [Fact]
+        public void V3_ChoiceSelector_SwitchesNipToKrs()
+        {
+            Open(CreateStatement("choice.xml"));
+            var intro = Main("WprowadzenieDoSprawozdaniaFinansowego");
+            var selector = NameCell(intro, Row("WprowadzenieDoSprawozdaniaFinansowego", "NIP"));
+            Assert.Equal(TemplateType.ChoiceSelector, selector.TemplateType);
+            var krs = selector.ChoiceParent.ChoiceElements.Single(c => c.InstElem.QualifiedName.Name == "KRS");
+
+            Run(vm.ChoiceSelectorChangedCommand, new object[] { SheetCell(intro, selector), krs });
+            Row("WprowadzenieDoSprawozdaniaFinansowego", "KRS")["Wartosc"] = "0000012345";
+            Run(vm.SaveXMLCommand);
+
+            Assert.DoesNotContain(Main("WprowadzenieDoSprawozdaniaFinansowego").XRows, x => x.Name == "NIP");
+            var doc = Saved();
+            Assert.Equal("0000012345", Text(doc, "WprowadzenieDoSprawozdaniaFinansowego", "P_1", "P_1D", "KRS"));
+            Assert.DoesNotContain(doc.Descendants(), e => e.Name.LocalName == "NIP");
+            Assert.Empty(XsdErrors(doc));
+            Assert.Empty(errors);
+        }
     }
 }
