@@ -1,5 +1,6 @@
 using DevExpress.Spreadsheet;
 using PrilaDex.JPK_SF.ApplicationLayer.DTO;
+using PrilaDex.JPK_SF.ApplicationLayer.Repositories;
 using PrilaDex.JPK_SF.ApplicationLayer.Services;
 using PrilaDex.JPK_SF.ApplicationLayer.ViewModel;
 using PrilaDex.JPK_SF.Interfaces.DTO;
@@ -19,19 +20,23 @@ using Xunit;
 namespace PrilaDex.JPK_SF.ApplicationLayer.Tests
 {
     /// <summary>Jobs V1-V8: the statement editor view model driven through its commands, with the view's services played by the test</summary>
-    public class EditorTests : IDisposable, IJPK_SFEditorUIService, IJPK_SF_PrintService, IJPK_SFEditorWorkContext, IJPK_SFAccountingService
+    public class EditorTests : IDisposable, IJPK_SFEditorUIService, IJPK_SF_PrintService, IJPK_SFEditorWorkContext, IJPK_SFAccountingService,
+        ICalculateFinancialStatementService, IExternalData<IEnumerable<FinancialStatementValue>>
     {
         private readonly SfReports sf = new SfReports();
         private readonly JPK_SF_EditorViewModel vm;
         private readonly List<Exception> errors = new List<Exception>();
         private readonly List<UserMessage> messages = new List<UserMessage>();
         private UserResponse answer = UserResponse.Yes;
+        private readonly CompanyDataFileRepository companyData;
+        private readonly List<string> printed = new List<string>();
 
         public EditorTests()
         {
             SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+            companyData = new CompanyDataFileRepository(sf.DocumentContext, this);
             vm = new JPK_SF_EditorViewModel(this, sf.DocumentContext, sf.ConfigCache, sf.SchemaSetSource, sf.Redirection, null,
-                new ICompanyDataFormulaRepository[0], new ICalculateFinancialStatementService[0], this, sf.Conversion, sf.SchemaUse,
+                new ICompanyDataFormulaRepository[] { companyData }, new ICalculateFinancialStatementService[] { this }, this, sf.Conversion, sf.SchemaUse,
                 sf.Schemas, sf.Reports, sf.NamespaceConverter, sf.NamesMap);
             vm.InitializePrinting(this);
             vm.GetAllFormulas = () => new Dictionary<string, string>();
@@ -45,33 +50,40 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Tests
             sf.Dispose();
         }
 
-        // the view's windows
+        // the view's windows and print engine
         public JPK_SF_CreationResult NewStatement;
         public JPK_SF_EditingResult ExistingStatement;
-        public string OpenedFile;
+        public JPK_SF_ImportSFParam ImportParam;
+        public string OpenedFile, SavedFile;
+        public JPK_SF_Attachment[] Selected;
         public string OpenFile(string filter, string defaultExt) => OpenedFile;
-        public string SaveFile(string filter, string defaultExt, string fileName) => null;
+        public string SaveFile(string filter, string defaultExt, string fileName) => SavedFile;
         public JPK_SF_CreationResult CreateNewJPK_SF() => NewStatement;
         public JPK_SF_EditingResult LoadExistingJPK_SF() => ExistingStatement;
-        public JPK_SF_ImportSFParam ImportExternalJPK_SF(Func<string, string> getMainElementDescription, JPK_SF_CreationParameters creationParameters) => null;
-        public bool ShowJPK_SFProperties(JPK_SF_CreationParameters creationParameters) => true;
-        public IEnumerable<JPK_SF_Attachment> SelectAttachments(bool multiselect) => null;
-        public void PreviewAttachment(JPK_SF_Attachment attachment) { }
-        public void Print() { }
+        public JPK_SF_ImportSFParam ImportExternalJPK_SF(Func<string, string> getMainElementDescription, JPK_SF_CreationParameters creationParameters) => ImportParam;
+        public bool ShowJPK_SFProperties(JPK_SF_CreationParameters creationParameters) => creationParameters.OptionalKwotaB1Remove = true;
+        public IEnumerable<JPK_SF_Attachment> SelectAttachments(bool multiselect) => Selected;
+        public void PreviewAttachment(JPK_SF_Attachment attachment) => printed.Add("preview " + attachment.Name);
+        public void Print() => printed.Add("print");
         public bool CanPrint() => true;
-        public void PrintPreview() { }
+        public void PrintPreview() => printed.Add("preview");
         public bool CanPrintPreview() => true;
-        public void ShowPrintOptions() { }
+        public void ShowPrintOptions() => printed.Add("options");
         public bool CanShowPrintOptions() => true;
-        public void ShowPageSetup() { }
+        public void ShowPageSetup() => printed.Add("page setup");
         public bool CanShowPageSetup() => true;
+        // the ERP's balance sheet values for the worksheet formulas
+        public List<FinancialStatementValue> Balance = new List<FinancialStatementValue>();
+        public string FinancialStatementType => "BalanceSheet";
+        public void Clear() => Balance.Clear();
+        public void SetData(IEnumerable<FinancialStatementValue> data) => Balance = data.ToList();
         public bool FetchingFKDataAllowed => false;
         public IEnumerable<FinancialYear> GetFinancialYears() => new FinancialYear[0];
         public IEnumerable<RZiSSchema> GetRZiSSchemas(int financialYearId) => new RZiSSchema[0];
         public IEnumerable<BilansSchema> GetBilansSchemas(int financialYearId) => new BilansSchema[0];
 
         /// <summary>A new statement written by the creator service, as the parameters dialog would have it written</summary>
-        private string CreateStatement(string file, string version = "1-2")
+        private string CreateStatement(string file, string version = "1-2", ElementChoice choice = null)
         {
             var cp = new JPK_SF_CreationParameters
             {
@@ -81,6 +93,8 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Tests
                 AmountStatus = AmountPresentationStatus.Zloty,
                 AccountingPeriod = new AccountingPeriod { StartDate = new DateTime(2023, 1, 1), EndDate = new DateTime(2023, 12, 31) },
             };
+            if (choice != null)
+                cp.Choices.Add(choice);
             new JPK_SF_CreatorService(sf.ConfigCache, sf.DocumentContext, sf.SchemaSetSource, sf.SchemaUse, this, sf.Redirection).CreateNewXML(cp);
             return cp.XMLFilePath;
         }
@@ -290,6 +304,134 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Tests
             Assert.DoesNotContain(doc.Descendants(), e => e.Name.LocalName == "NIP");
             Assert.Empty(XsdErrors(doc));
             Assert.Empty(errors);
+        }
+        [Fact]
+        public void V5_ImportStatement_AmountsInGrid()
+        {
+            var source = XDocument.Load(CreateStatement("source.xml"));
+            source.Descendants().Single(e => e.Name.LocalName == "Aktywa_A").Elements().First().Value = "777.00";
+            Open(CreateStatement("target.xml"));
+            ImportParam = new JPK_SF_ImportSFParam { DocumentSource = source };
+            ImportParam.SourceElemPaths.Add(new JPK_SF_ImportSourceElementParam
+            {
+                ElementPath = "/tns:JednostkaInnaWZlotych/tns:Bilans/tns:Aktywa/tns:Aktywa_A/dtsf:KwotaA", ElementName = "KwotaA", ParentName = "Aktywa_A"
+            });
+
+            Run(vm.ImportXMLCommand);
+
+            Assert.Equal(777.0, Row("Bilans", "Aktywa_A")["KwotaA"]);
+            Assert.Empty(messages);
+            Assert.Empty(errors);
+        }
+
+        [Fact]
+        public void V5_ImportCsv_AmountsInGridAndCompanyData()
+        {
+            Open(CreateStatement("csv.xml"));
+            OpenedFile = Path.Combine(sf.Dir, "dane.csv");
+            File.WriteAllLines(OpenedFile, new[]
+            {
+                "danefirmy;nazwafirmy;Kwiat Sp. z o.o.", "danefirmy;nip;5252525252",
+                "bilans;A;300;200;0;Aktywa", "bilans;A.A;100;50;0;Aktywa trwałe", "bilans;Z;1;1;0;Pozycja spoza sprawozdania"
+            }, System.Text.Encoding.GetEncoding("Windows-1250"));
+            // the worksheet's formula engine: FK.POZ.BIL("position") takes the current or previous value by column
+            vm.CalculateFull = workbook =>
+            {
+                foreach (var cell in vm.MainElements.SelectMany(m => m.Cells).Where(c => c.Formula != null))
+                {
+                    var position = Balance.FirstOrDefault(v => cell.Formula == "=FK.POZ.BIL(\"" + v.PositionNumber + "\")");
+                    if (position == null) continue;
+                    cell.DataRow[cell.Column] = cell.Column == "KwotaA" ? position.CurrentValue : position.PreviousValue;
+                    ((ImportedObject)position).Imported = true;
+                }
+            };
+
+            Run(vm.ImportCSVCommand);
+
+            Assert.Equal((300.0, 200.0), ((double)Row("Bilans", "Aktywa")["KwotaA"], (double)Row("Bilans", "Aktywa")["KwotaB"]));
+            Assert.Equal(100.0, Row("Bilans", "Aktywa_A")["KwotaA"]);
+            Assert.Equal(("Kwiat Sp. z o.o.", "5252525252"), (companyData.GetCompanyData().Name, companyData.GetCompanyData().Nip));
+            var message = messages.Single();
+            Assert.Contains("(2 z 3)", message.Message);
+            Assert.Single(Directory.GetFiles(sf.Dir, "dane_*.log"));
+        }
+
+        [Fact]
+        public void V6_AddAttachment_SavedAsAdditionalInformation()
+        {
+            Open(CreateStatement("attachment.xml"));
+            var info = Main("DodatkoweInformacjeIObjasnienia");
+            var workbook = new Workbook();
+            workbook.Worksheets.Add(info.Name).Tag = info;
+            Selected = new[] { new JPK_SF_Attachment { Description = "Polityka rachunkowości", PathName = "/dokumenty/polityka.pdf", Content = "UERGLTEuNA==" } };
+            var shown = new List<CellInfo>();
+            vm.RowDataCreated += (s, cells, me) => shown.AddRange(cells);
+
+            Run(vm.AddAttachmentsCommand, workbook);
+            Run(vm.ShowAttachmentCommand, SheetCell(info, shown[0]));
+            Run(vm.SaveXMLCommand);
+
+            Assert.Equal(new[] { "preview polityka.pdf" }, printed);
+            var added = Saved().Descendants().Where(e => e.Name.LocalName == "InformacjaDodatkowa").Last();
+            Assert.Equal(new[] { "Polityka rachunkowości", "polityka.pdf", "UERGLTEuNA==" }, added.Descendants().Where(e => !e.HasElements).Select(e => e.Value));
+            Assert.Empty(XsdErrors(Saved()));
+            Assert.Empty(errors);
+        }
+
+        [Fact]
+        public void V7_Print_PassesOptions_PropertiesSaved_ExportCallsView()
+        {
+            Open(CreateStatement("print.xml"));
+            var options = new JPK_SF_PrintCustomOptions { SelectedSheets = { Tuple.Create("Bilans", true, 2), Tuple.Create("Naglowek", true, 1) } };
+            var dialog = new JPK_SF_PrintOptionsViewModel(options, this);
+            Assert.Equal(new[] { "Naglowek", "Bilans" }, dialog.SheetList.Select(x => x.Name));
+            dialog.SheetList[1].IsSelected = false;
+            dialog.AdjustSheetFormatToPaperWidth = true;
+            dialog.PageSetupCommand.Execute(null);
+            dialog.OkCommand.Execute(null);
+            Run(vm.ShowPrintOptionsCommand);
+            Run(vm.PrintPreviewCommand);
+            Run(vm.PrintCommand);
+
+            Assert.True(dialog.IsAccepted && options.AdjustSheetFormatToPaperWidth);
+            Assert.Equal(new[] { ("Naglowek", true, 1), ("Bilans", false, 2) }, options.SelectedSheets.Select(x => (x.Item1, x.Item2, x.Item3)));
+            Assert.Equal(new[] { "page setup", "options", "preview", "print" }, printed);
+
+            Run(vm.ShowXMLPropertiesCommand);
+            Assert.True(XDocument.Load(vm.xmlFilePath + ".cfg").Descendants("OptionalKwotaB1Remove").Single().Value == "true");
+
+            SavedFile = Path.Combine(sf.Dir, "print.xlsx");
+            var exported = new List<string>();
+            vm.ExportToExcel = (workbook, file) => exported.Add(file);
+            Run(vm.ExportToExcelCommand, new Workbook());
+            Assert.Equal(new[] { SavedFile }, exported);
+            Assert.Equal(MessageType.Information, messages.Single().Type);
+        }
+
+        [Fact]
+        public void V8_QuestionAnsweredNo_StopsImport()
+        {
+            var source = XDocument.Load(CreateStatement("source.xml", choice: new ElementChoice("RachPrzeplywow", "RachPrzeplywow", "PrzeplywyPosr", "RachPrzeplywow")));
+            source.Descendants().Single(e => e.Name.LocalName == "Aktywa_A").Elements().First().Value = "777.00";
+            Open(CreateStatement("target.xml"));
+            ImportParam = new JPK_SF_ImportSFParam { DocumentSource = source };
+            ImportParam.SourceElemPaths.Add(new JPK_SF_ImportSourceElementParam
+            {
+                ElementPath = "/tns:JednostkaInnaWZlotych/tns:Bilans/tns:Aktywa/tns:Aktywa_A/dtsf:KwotaA", ElementName = "KwotaA", ParentName = "Aktywa_A"
+            });
+            ImportParam.SourceElemPaths.Add(new JPK_SF_ImportSourceElementParam
+            {
+                ElementPath = "/tns:JednostkaInnaWZlotych/tns:RachPrzeplywow/tns:PrzeplywyPosr/dtsf:KwotaA", ElementName = "KwotaA", ParentName = "PrzeplywyPosr"
+            });
+            answer = UserResponse.No;
+
+            Run(vm.ImportXMLCommand);
+
+            var question = messages.Single();
+            Assert.Equal((MessageType.Question, PossibleActions.YesNo), (question.Type, question.PossibleActions));
+            Assert.Contains("- KwotaA", question.Message);
+            Assert.Equal(0.0, Row("Bilans", "Aktywa_A")["KwotaA"]);
+            Assert.DoesNotContain(vm.XmlDoc.Descendants(), e => e.Value == "777.00");
         }
     }
 }
