@@ -286,6 +286,32 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Tests
             Assert.Empty(errors);
         }
         [Fact]
+        public void V3_AddOccurRow_InsertsNextOccurrence()
+        {
+            Open(CreateStatement("occur.xml"));
+            var intro = Main("WprowadzenieDoSprawozdaniaFinansowego");
+            var first = Row("WprowadzenieDoSprawozdaniaFinansowego", "P_2");
+            Assert.Equal(RowActionsCellInfo.RowActionsTypes.ButtonTemplateAddOccur, first["Akcje"]);
+            var inserted = new List<(int, int)>();
+            vm.ElementInserting += (me, sheet, from, to, copy) => inserted.Add((from, to));
+
+            Run(vm.AddOccurRowCommand, SheetCell(intro, NameCell(intro, first)));
+
+            var rows = intro.XRows.Where(x => x.Name == "P_2").ToList();
+            Assert.Equal(2, rows.Count);
+            Assert.Equal(intro.Table.Rows.IndexOf(first) + 1, intro.Table.Rows.IndexOf(rows[1].DataRow));
+            Assert.Equal(new[] { (rows[1].DataRow.Table.Rows.IndexOf(rows[1].DataRow), rows[1].DataRow.Table.Rows.IndexOf(rows[1].DataRow)) }, inserted);
+            first["Wartosc"] = "pierwsza";
+            rows[1].DataRow["Wartosc"] = "druga";
+            Run(vm.SaveXMLCommand);
+
+            var saved = Saved().Descendants().Where(e => e.Name.LocalName == "P_2").Select(e => e.Value);
+            Assert.Equal(new[] { "pierwsza", "druga" }, saved);
+            Assert.Empty(XsdErrors(Saved()));
+            Assert.Empty(errors);
+        }
+
+        [Fact]
         public void V3_ChoiceSelector_SwitchesNipToKrs()
         {
             Open(CreateStatement("choice.xml"));
