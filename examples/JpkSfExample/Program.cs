@@ -12,6 +12,7 @@ namespace JpkSfExample
         {
             try
             {
+                CreateExample.Run(System.IO.Path.GetTempPath());
                 ConvertReportExample.Run(args);
                 return 0;
             }
