@@ -82,11 +82,13 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.XMLGenerator
 
         #endregion
 
+        /// <summary>Wzorce elementów pomijanych przy budowie drzewa i przy zapisie elementów podrzędnych</summary>
         public void SetDoNotProcessElements(IEnumerable<string> patterns)
         {
             doNotProcess = (patterns ?? Enumerable.Empty<string>()).Select(p => new Regex(p)).ToList();
         }
 
+        /// <summary>Wzorce elementów, których treści się nie rozwija</summary>
         public void SetDoNotProcessChildrenElements(IEnumerable<string> patterns)
         {
             doNotProcessChildren = (patterns ?? Enumerable.Empty<string>()).Select(p => new Regex(p)).ToList();
@@ -358,8 +360,10 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.XMLGenerator
                 foreach (var child in node.children.ToList())
                 {
                     var childElement = child as InstanceElement;
-                    if (!skipOptionalComplex || childElement == null || childElement.Required || childElement.ValueGenerator != null)
-                        Write(writer, child, null, skipOptionalComplex);
+                    if (childElement != null && (Matches(doNotProcess, childElement.QualifiedName.Name) ||
+                        (skipOptionalComplex && !childElement.Required && childElement.ValueGenerator == null)))
+                        continue;
+                    Write(writer, child, null, skipOptionalComplex);
                 }
 
                 if (ie != null)
