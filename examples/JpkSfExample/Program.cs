@@ -13,6 +13,7 @@ namespace JpkSfExample
             try
             {
                 CreateExample.Run(System.IO.Path.GetTempPath());
+                EditorExample.Run(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "nowe_sprawozdanie.xml"));
                 ConvertReportExample.Run(args);
                 return 0;
             }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Xml.Linq;
-using System.Xml.Serialization;
+using PrilaDex.JPK_SF.ApplicationLayer.Extensions;
 using PrilaDex.JPK_SF.ApplicationLayer.XMLGenerator;
 using PrilaDex.JPK_SF.Interfaces.Repositories;
 
@@ -58,13 +58,13 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.DTO
         public void CreateViewPresentationParameters(IXMLConfigRepository configRepository, IXMLConfigRepository redirectedConfigRepository, string elementConfigXPath, string redirectedElementXPath)
         {
             var view = GetViewElement(configRepository, redirectedConfigRepository, elementConfigXPath, redirectedElementXPath);
-            ViewPresentationParams = Deserialize<ViewPresentationParameters>(view?.Element("Presentation")) ?? new ViewPresentationParameters();
+            ViewPresentationParams = view?.Element("Presentation").FromXElement<ViewPresentationParameters>() ?? new ViewPresentationParameters();
         }
 
         public void CreateViewGenerationParameters(IXMLConfigRepository configRepository, IXMLConfigRepository redirectedConfigRepository, string elementConfigXPath, string redirectedElementXPath, bool jpkSFTypesConvention)
         {
             var view = GetViewElement(configRepository, redirectedConfigRepository, elementConfigXPath, redirectedElementXPath);
-            ViewParams = Deserialize<ViewGenerationParameters>(view) ?? new ViewGenerationParameters();
+            ViewParams = view.FromXElement<ViewGenerationParameters>() ?? new ViewGenerationParameters();
 
             Table.Columns.Clear();
             foreach (var column in ViewParams.Columns)
@@ -90,18 +90,6 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.DTO
             return redirectedConfigRepository != null
                 ? redirectedConfigRepository.GetElement(redirectedElementXPath + "/" + VIEW_SECTION)
                 : configRepository.GetElement(elementConfigXPath + "/" + VIEW_SECTION);
-        }
-
-        private static T Deserialize<T>(XElement element) where T : class
-        {
-            if (element == null)
-                return null;
-
-            var serializer = new XmlSerializer(typeof(T), new XmlRootAttribute(element.Name.LocalName));
-            using (var reader = element.CreateReader())
-            {
-                return (T)serializer.Deserialize(reader);
-            }
         }
     }
 }
