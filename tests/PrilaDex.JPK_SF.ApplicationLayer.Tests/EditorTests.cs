@@ -425,6 +425,9 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Tests
 
             Run(vm.ShowXMLPropertiesCommand);
             Assert.True(XDocument.Load(vm.xmlFilePath + ".cfg").Descendants("OptionalKwotaB1Remove").Single().Value == "true");
+            Run(vm.SaveXMLCommand);
+            Assert.DoesNotContain(Saved().Descendants(), e => e.Name.LocalName == "KwotaB1");
+            Assert.Contains(vm.XmlDoc.Descendants(), e => e.Name.LocalName == "KwotaB1");
 
             SavedFile = Path.Combine(sf.Dir, "print.xlsx");
             var exported = new List<string>();
