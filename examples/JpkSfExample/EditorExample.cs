@@ -41,7 +41,7 @@ namespace JpkSfExample
                 editor.GetAllFormulas = () => new Dictionary<string, string>();
 
                 editor.OpenXMLCommand.Execute(null);
-                SpinWait.SpinUntil(() => !editor.LoadingData, 30000);
+                SpinWait.SpinUntil(() => !editor.LoadingData && editor.IsDataLoaded, 30000);
                 Console.WriteLine($"Editor: opened {editor.xmlFilePath}, tabs: {string.Join(", ", editor.MainElements.Select(m => m.Name))}");
 
                 var bilans = editor.MainElements.First(m => m.Name == "Bilans");

@@ -103,7 +103,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Tests
         {
             Assert.True(command.CanExecute(parameter));
             command.Execute(parameter);
-            Assert.True(SpinWait.SpinUntil(() => !vm.LoadingData, 30000));
+            Assert.True(SpinWait.SpinUntil(() => !vm.LoadingData && vm.IsDataLoaded, 30000));
         }
 
         private void Open(string xmlPath)
