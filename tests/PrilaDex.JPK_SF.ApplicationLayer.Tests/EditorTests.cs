@@ -196,13 +196,15 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Tests
         }
 
         [Fact]
-        public void V4_Save_KeepsDecimalValue_RemovesEmptyOptionalElement_AndValidates()
+        public void V4_Save_KeepsDecimalValueAndFormula_RemovesEmptyOptionalElement_Validates()
         {
             Open(CreateStatement("save.xml"));
             Row("Bilans", "Aktywa_A")["KwotaA"] = 1234.5;
             Row("WprowadzenieDoSprawozdaniaFinansowego", "P_2")["Wartosc"] = "";
             var validated = 0;
             vm.XmlValidated += (s, r) => validated++;
+            var kwotaA = Main("Bilans").Cells.Single(c => c.DataRow == Row("Bilans", "Aktywa_A") && c.Column == "KwotaA");
+            vm.GetAllFormulas = () => new Dictionary<string, string> { { kwotaA.XPath, "=1000+234.5" } };
 
             Run(vm.SaveXMLCommand);
 
@@ -213,6 +215,9 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Tests
             Assert.Empty(XsdErrors(doc));
             Assert.Equal(0, validated);
             Assert.Empty(errors);
+
+            Open(vm.xmlFilePath);
+            Assert.Equal("=1000+234.5", Main("Bilans").Cells.Single(c => c.DataRow == Row("Bilans", "Aktywa_A") && c.Column == "KwotaA").Formula);
         }
 
         [Fact]
