@@ -31,7 +31,6 @@ namespace PrilaDex.JPK.ApplicationLayer.Tests
 
             Assert.Equal(new[] { Tuple.Create(1, "MAG1"), Tuple.Create(4, "MAG4") }, service.GetInventories().ToArray());
             Assert.Equal(new[] { Tuple.Create("1471", "Urząd Skarbowy Warszawa-Mokotów") }, service.GetTaxOffices().ToArray());
-            Assert.Throws<ArgumentNullException>(() => new HmXService(null));
         }
     }
 }

@@ -13,21 +13,14 @@ namespace PrilaDex.JPK.ApplicationLayer.Tests
         [Fact]
         public void SdcHelpProvider_PointsHelpAtTopicOfModuleOnline()
         {
-            // Mono's WinForms needs an X display: without one the test runs its own Xvfb (apt-get install xvfb).
+            // Mono's WinForms needs an X display: without one the test runs its own Xvfb (apt-get install xvfb; .ci/run installs it).
             Process xvfb = null;
             var display = 90;
             if (Environment.OSVersion.Platform == PlatformID.Unix && string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")))
             {
                 while (File.Exists($"/tmp/.X{display}-lock"))
                     display++;
-                try
-                {
-                    xvfb = Process.Start(new ProcessStartInfo("Xvfb", $":{display} -nolisten tcp") { UseShellExecute = false, RedirectStandardError = true });
-                }
-                catch (System.ComponentModel.Win32Exception)
-                {
-                    return; // neither an X display nor Xvfb here: WinForms cannot run
-                }
+                xvfb = Process.Start(new ProcessStartInfo("Xvfb", $":{display} -nolisten tcp") { UseShellExecute = false, RedirectStandardError = true });
                 xvfb.ErrorDataReceived += (s, e) => { };
                 xvfb.BeginErrorReadLine();
                 for (int i = 0; i < 100 && !File.Exists($"/tmp/.X11-unix/X{display}"); i++)

@@ -85,9 +85,6 @@ namespace PrilaDex.JPK.ApplicationLayer.Tests
             public Settings(SendJpkSettings value) => this.value = value;
             public SendJpkSettings ReadSettings() => value;
             public void SaveSettings(SendJpkSettings value) { }
-            public SendJpkSettings GetDefaultSettings() => value;
-            public void AddNewArchivalPath(string newPath) { }
-            public void CleanupSettings(SendJpkSettings settings) { }
         }
 
         /// <summary>The user's answer in the authorisation data window.</summary>

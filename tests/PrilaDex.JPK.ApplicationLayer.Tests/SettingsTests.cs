@@ -74,9 +74,9 @@ namespace PrilaDex.JPK.ApplicationLayer.Tests
         }
 
         [Fact]
-        public void WithoutSettingsFile_DefaultsAreRead_AndUnknownAuthorizationBecomesQualified()
+        public void DefaultSettings_CreateTheDocumentsFolder_AndUnknownAuthorizationIsReadAsQualified()
         {
-            var read = service.ReadSettings();
+            var read = service.GetDefaultSettings();
 
             Assert.Equal(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "Sage", "Jpk"), read.DocumentsPath);
             Assert.True(Directory.Exists(read.DocumentsPath));

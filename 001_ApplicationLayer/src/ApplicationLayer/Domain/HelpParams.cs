@@ -1,16 +1,9 @@
 namespace PrilaDex.JPK.ApplicationLayer.Domain
 {
     /// <summary>
-    /// Pomoc dla okna parametrów JPK: argumenty HelpProvider.ShowHelpTopic.
+    /// Pomoc dla okna parametrów JPK (przekazywana w JpkParamsViewArgs; okno nie należy do tej warstwy).
     /// </summary>
     public class HelpParams
     {
-        public string HelpTopic { get; set; }
-
-        public string ModuleCode { get; set; }
-
-        public string ModuleVersion { get; set; }
-
-        public string ProductLine { get; set; }
     }
 }

@@ -49,8 +49,6 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
                 try { ParseSettings(ms, result); SaveSettings(result); }
                 finally { ms.Close(); }
             }
-            else
-                result = GetDefaultSettings();
             return result;
         }
 

@@ -5,17 +5,15 @@ using System.Net;
 namespace PrilaDex.JPK.ApplicationLayer.Domain
 {
     /// <summary>
-    /// Odmowa bramki JPK: komunikat, kod i lista błędów z odpowiedzi.
+    /// Odmowa bramki JPK: komunikat i kod z odpowiedzi (lista błędów odpowiedzi nie jest dalej czytana).
     /// </summary>
     public class SendException : Exception
     {
-        public List<string> Errors { get; }
         public short Code { get; }
 
         public SendException(string message, Exception innerException, List<string> errors, short code)
             : base(message, innerException)
         {
-            Errors = errors ?? new List<string>();
             Code = code;
         }
 

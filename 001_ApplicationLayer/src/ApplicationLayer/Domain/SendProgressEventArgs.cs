@@ -9,8 +9,6 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
     {
         public string Message { get; }
         public JpkReportState JpkReportState { get; }
-        public int FilesDoneCount { get; }
-        public int FilesToDoCount { get; }
         public int PercentageProgress { get; set; }
 
         public SendProgressEventArgs(string message)
@@ -22,8 +20,6 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
             : this(message)
         {
             JpkReportState = jpkReportState;
-            FilesDoneCount = filesDoneCount;
-            FilesToDoCount = filesToDoCount;
             PercentageProgress = filesToDoCount > 0 ? filesDoneCount * 100 / filesToDoCount : 0;
         }
     }

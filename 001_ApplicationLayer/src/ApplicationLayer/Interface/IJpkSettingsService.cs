@@ -7,11 +7,5 @@ namespace PrilaDex.JPK.ApplicationLayer.Interface
         SendJpkSettings ReadSettings();
 
         void SaveSettings(SendJpkSettings value);
-
-        SendJpkSettings GetDefaultSettings();
-
-        void AddNewArchivalPath(string newPath);
-
-        void CleanupSettings(SendJpkSettings settings);
     }
 }
