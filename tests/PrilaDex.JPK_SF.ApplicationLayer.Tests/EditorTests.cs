@@ -410,7 +410,32 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Tests
         }
 
         [Fact]
-        public void V7_Print_PassesOptions_PropertiesSaved_ExportCallsView()
+        public void V6_Field_ClearedAddedEditedAndSaved()
+        {
+            Open(CreateStatement("field.xml"));
+            var header = Main("Naglowek");
+            var field = header.ViewPresentationParams.Fields.Single();
+            Assert.Equal(Text(vm.XmlDoc, "Naglowek", "DataSporzadzenia"), field.Value);
+            Assert.DoesNotContain(header.XRows, x => x.Name == "DataSporzadzenia" && x.DataRow != null);
+            var cell = new Worksheet(header.Name) { Tag = header }[0, 0];
+            cell.Tag = new FieldCellInfo(field);
+
+            Run(vm.FieldDeleteCommand, cell);
+            Assert.Null(field.Value);
+            Run(vm.FieldAddCommand, cell);
+            Assert.Equal(string.Empty, field.Value);
+            field.Value = "2024-03-31";
+            Run(vm.FieldShowCommand, cell);
+            Run(vm.SaveXMLCommand);
+
+            Assert.Empty(printed);
+            Assert.Equal("2024-03-31", Text(Saved(), "Naglowek", "DataSporzadzenia"));
+            Assert.Empty(XsdErrors(Saved()));
+            Assert.Empty(errors);
+        }
+
+        [Fact]
+        public void V7_Print_PassesOptions_PropertiesSaved_ExportAndCalculateCallView()
         {
             Open(CreateStatement("print.xml"));
             var options = new JPK_SF_PrintCustomOptions { SelectedSheets = { Tuple.Create("Bilans", true, 2), Tuple.Create("Naglowek", true, 1) } };
@@ -440,6 +465,19 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Tests
             Run(vm.ExportToExcelCommand, new Workbook());
             Assert.Equal(new[] { SavedFile }, exported);
             Assert.Equal(MessageType.Information, messages.Single().Type);
+
+            // full calculation: only with an ERP data source chosen; the ERP's values are fetched anew, the view's formula engine recalculates
+            var book = new Workbook();
+            object calculated = null;
+            vm.CalculateFull = workbook => calculated = workbook;
+            Assert.False(vm.CalculateFullCommand.CanExecute(book));
+            sf.DocumentContext.CreationParameters.BilansSchema = "B1";
+            Balance.Add(new FinancialStatementValue { PositionNumber = "A" });
+            companyData.SetData(new CompanyData { Name = "Kwiat Sp. z o.o." });
+            Run(vm.CalculateFullCommand, book);
+            Assert.Same(book, calculated);
+            Assert.Empty(Balance);
+            Assert.Null(companyData.GetCompanyData());
         }
 
         [Fact]
