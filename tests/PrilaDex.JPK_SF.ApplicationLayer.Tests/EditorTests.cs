@@ -138,7 +138,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Tests
         /// <summary>A worksheet cell of the main element's sheet carrying the cell info the view tagged it with</summary>
         private static Cell SheetCell(MainElementData main, CellInfo cellInfo)
         {
-            var sheet = new Worksheet(main.Name) { Tag = main };
+            var sheet = new Worksheet { Tag = main };
             var cell = sheet[main.Table.Rows.IndexOf(cellInfo.DataRow), 0];
             cell.Tag = cellInfo;
             cellInfo.Cell = cell;
@@ -393,7 +393,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Tests
             Open(CreateStatement("attachment.xml"));
             var info = Main("DodatkoweInformacjeIObjasnienia");
             var workbook = new Workbook();
-            workbook.Worksheets.Add(info.Name).Tag = info;
+            workbook.Worksheets.Add(new Worksheet { Tag = info });
             Selected = new[] { new JPK_SF_Attachment { Description = "Polityka rachunkowości", PathName = "/dokumenty/polityka.pdf", Content = "UERGLTEuNA==" } };
             var shown = new List<CellInfo>();
             vm.RowDataCreated += (s, cells, me) => shown.AddRange(cells);
@@ -417,7 +417,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Tests
             var field = header.ViewPresentationParams.Fields.Single();
             Assert.Equal(Text(vm.XmlDoc, "Naglowek", "DataSporzadzenia"), field.Value);
             Assert.DoesNotContain(header.XRows, x => x.Name == "DataSporzadzenia" && x.DataRow != null);
-            var cell = new Worksheet(header.Name) { Tag = header }[0, 0];
+            var cell = new Worksheet { Tag = header }[0, 0];
             cell.Tag = new FieldCellInfo(field);
 
             Run(vm.FieldDeleteCommand, cell);

@@ -9,10 +9,6 @@ namespace DevExpress.Mvvm
         private readonly Action execute;
         private readonly Func<bool> canExecute;
 
-        public DelegateCommand(Action executeMethod) : this(executeMethod, null)
-        {
-        }
-
         public DelegateCommand(Action executeMethod, Func<bool> canExecuteMethod)
         {
             execute = executeMethod;

@@ -9,17 +9,13 @@ namespace DevExpress.Mvvm
         private readonly Action<T> execute;
         private readonly Func<T, bool> canExecute;
 
-        public DelegateCommand(Action<T> executeMethod) : this(executeMethod, null)
-        {
-        }
-
         public DelegateCommand(Action<T> executeMethod, Func<T, bool> canExecuteMethod)
         {
             execute = executeMethod;
             canExecute = canExecuteMethod;
         }
 
-        public event EventHandler CanExecuteChanged;
+        public event EventHandler CanExecuteChanged { add { } remove { } }
 
         public bool CanExecute(object parameter)
         {
@@ -30,11 +26,6 @@ namespace DevExpress.Mvvm
         {
             if (CanExecute(parameter))
                 execute(Convert(parameter));
-        }
-
-        public void RaiseCanExecuteChanged()
-        {
-            CanExecuteChanged?.Invoke(this, EventArgs.Empty);
         }
 
         private static T Convert(object parameter)

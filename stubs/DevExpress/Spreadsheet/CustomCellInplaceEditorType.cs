@@ -3,9 +3,5 @@ namespace DevExpress.Spreadsheet
 {
     public enum CustomCellInplaceEditorType
     {
-        Custom,
-        ComboBox,
-        CheckBox,
-        DateEdit
     }
 }

@@ -7,22 +7,13 @@ namespace DevExpress.Spreadsheet
     {
         private readonly Dictionary<long, Cell> cells = new Dictionary<long, Cell>();
 
-        public Worksheet(string name)
-        {
-            Name = name;
-            Rows = new RowCollection();
-            CustomCellInplaceEditors = new CustomCellInplaceEditorCollection();
-        }
-
-        public string Name { get; set; }
-
         public object Tag { get; set; }
 
         public Cell SelectedCell { get; set; }
 
-        public RowCollection Rows { get; }
+        public RowCollection Rows { get; } = new RowCollection();
 
-        public CustomCellInplaceEditorCollection CustomCellInplaceEditors { get; }
+        public CustomCellInplaceEditorCollection CustomCellInplaceEditors { get; } = new CustomCellInplaceEditorCollection();
 
         public Cell this[int rowIndex, int columnIndex]
         {

@@ -12,12 +12,5 @@ namespace DevExpress.Spreadsheet
             get { return activeWorksheet ?? (Count > 0 ? this[0] : null); }
             set { activeWorksheet = value; }
         }
-
-        public Worksheet Add(string name)
-        {
-            var sheet = new Worksheet(name);
-            Add(sheet);
-            return sheet;
-        }
     }
 }

@@ -20,7 +20,6 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.DTO
         {
             InstElem = instElem;
             Index = index;
-            IsMultiple = isMultiple;
             AmountType = amountType;
             Name = instElem.QualifiedName.Name;
             XPath = string.Format("{0}[{1}]", instElem.XPath, index + 1);
@@ -30,7 +29,6 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.DTO
 
         public string Name { get; }
         public int Index { get; }
-        public bool IsMultiple { get; }
         public Type AmountType { get; }
         public InstanceElement InstElem { get; }
 

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using System.Xml.Serialization;
 
@@ -63,8 +62,8 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Extensions
             if (string.IsNullOrEmpty(xPath) || string.IsNullOrEmpty(ending))
                 return false;
 
-            var path = Regex.Replace(xPath, @"\[\d+\]", string.Empty);
-            ending = Regex.Replace(ending, @"\[\d+\]", string.Empty).TrimStart('/');
+            var path = xPath.RemoveIndexesFromXPath();
+            ending = ending.RemoveIndexesFromXPath().TrimStart('/');
             return path == ending || path.EndsWith("/" + ending);
         }
     }

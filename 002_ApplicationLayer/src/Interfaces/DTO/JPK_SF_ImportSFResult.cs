@@ -6,7 +6,6 @@ namespace PrilaDex.JPK_SF.Interfaces.DTO
         {
             Info,
             Success,
-            Warning,
             Error,
             Exception,
             ImportError
