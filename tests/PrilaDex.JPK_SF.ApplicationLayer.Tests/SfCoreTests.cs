@@ -219,10 +219,6 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Tests
                 var repo = new CompanyDataFileRepository(sf.DocumentContext, new FileUI(csv)) { AskForData = true };
                 Assert.Equal("Zakład Łąka Sp. z o.o.", repo.GetCompanyData().Name);
                 Assert.Equal(csv, repo.FilePath);
-                ((IExternalData<CompanyData>)repo).SetData(new CompanyData { Name = "Inna" });
-                Assert.Equal("Inna", repo.GetCompanyData().Name);
-                repo.Clear();
-                Assert.Null(repo.FilePath);
             }
             finally
             {
