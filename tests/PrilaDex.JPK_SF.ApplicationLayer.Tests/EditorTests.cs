@@ -272,22 +272,46 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Tests
             detail.DataRow["Nazwa"] = "Środki trwałe";
             detail.DataRow["KwotaA"] = 100.5;
             detail.DataRow["KwotaB"] = 80.0;
+            Run(vm.AddUserDetailsRowCommand, SheetCell(bilans, NameCell(bilans, Row("Bilans", "Pasywa_A"))));
+            for (var i = 0; i < 2; i++)
+                Run(vm.AddOtherDetailsRowCommand, SheetCell(bilans, NameCell(bilans, Row("Bilans", "Pasywa_B"))));
+            Assert.Equal("Element może zawierać tylko jedną pozycję 'Pozostałe'.", messages.Single().Message);
+            var user = bilans.XRows.Single(x => x.AdditionalElementType == AdditionalElementType.User);
+            var other = bilans.XRows.Single(x => x.AdditionalElementType == AdditionalElementType.Other);
+            user.DataRow["Nazwa"] = "Rezerwy";
+            user.DataRow["KwotaA"] = 7.0;
+            other.DataRow["KwotaB"] = 3.0;
             Run(vm.SaveXMLCommand);
             Run(vm.SaveXMLCommand);
 
             var doc = Saved();
             Assert.Equal("Środki trwałe", Text(doc, "Bilans", "Aktywa", "Aktywa_A", "PozycjaUszczegolawiajaca", "NazwaPozycji"));
             Assert.Equal("100.50", Text(doc, "Bilans", "Aktywa", "Aktywa_A", "PozycjaUszczegolawiajaca", "KwotyPozycji", "KwotaA"));
+            Assert.Equal("Rezerwy", Text(doc, "Bilans", "Pasywa", "Pasywa_A", "PozycjaUzytkownika", "NazwaPozycji"));
+            Assert.Equal("7.00", Text(doc, "Bilans", "Pasywa", "Pasywa_A", "PozycjaUzytkownika", "KwotaA"));
+            Assert.Equal("3.00", Text(doc, "Bilans", "Pasywa", "Pasywa_B", "Pozostale", "KwotaB"));
             Assert.Empty(XsdErrors(doc));
 
-            var deleteCell = SheetCell(bilans, bilans.Cells.OfType<RowActionsCellInfo>().Single(c => c.DataRow == detail.DataRow));
-            deleteCell.RowInfo = new RowInfo { ParentElement = detail.XPath, LastChild = bilans.XRows.Single(x => x.Name == "Aktywa_B").XPath };
-            Run(vm.DeleteDetailsRowCommand, deleteCell);
+            Open(vm.xmlFilePath);
+            bilans = Main("Bilans");
+            (string, object)[] Shown(AdditionalElementType type) =>
+                bilans.XRows.Where(x => x.AdditionalElementType == type).Select(x => (x.DataRow["Nazwa"].ToString(), x.DataRow[type == AdditionalElementType.Other ? "KwotaB" : "KwotaA"])).ToArray();
+            Assert.Equal(new[] { ("Środki trwałe", (object)100.5) }, Shown(AdditionalElementType.Basic));
+            Assert.Equal(new[] { ("Rezerwy", (object)7.0) }, Shown(AdditionalElementType.User));
+            Assert.Equal(new[] { ("Pozostałe", (object)3.0) }, Shown(AdditionalElementType.Other));
+
+            foreach (var (type, next) in new[] { (AdditionalElementType.Basic, "Aktywa_B"), (AdditionalElementType.User, "Pasywa_B"), (AdditionalElementType.Other, null) })
+            {
+                detail = bilans.XRows.Single(x => x.AdditionalElementType == type);
+                var deleteCell = SheetCell(bilans, NameCell(bilans, detail.DataRow));
+                deleteCell.RowInfo = new RowInfo { ParentElement = detail.XPath, LastChild = bilans.XRows.SingleOrDefault(x => x.Name == next)?.XPath };
+                Run(vm.DeleteDetailsRowCommand, deleteCell);
+                Assert.DoesNotContain(detail, bilans.XRows);
+            }
             Run(vm.SaveXMLCommand);
 
-            Assert.DoesNotContain(detail, bilans.XRows);
             Assert.Equal(6, bilans.Table.Rows.Count);
-            Assert.DoesNotContain(Saved().Descendants(), e => e.Name.LocalName == "PozycjaUszczegolawiajaca");
+            Assert.DoesNotContain(Saved().Descendants(), e => new[] { "PozycjaUszczegolawiajaca", "PozycjaUzytkownika", "Pozostale" }.Contains(e.Name.LocalName));
             Assert.Empty(errors);
         }
         [Fact]

@@ -68,7 +68,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.DTO
             foreach (var column in ViewParams.Columns)
             {
                 var type = jpkSFTypesConvention && ViewParams.ValueElements.Contains(column.Name) ? AmountType : column.GetColumnType();
-                Table.Columns.Add(new DataColumn(column.Name, type) { Caption = column.Title });
+                Table.Columns.Add(new DataColumn(column.Name, type) { Caption = column.Title, DefaultValue = type.IsValueType ? Activator.CreateInstance(type) : DBNull.Value });
             }
 
             if (ViewParams.Attachments != null)
