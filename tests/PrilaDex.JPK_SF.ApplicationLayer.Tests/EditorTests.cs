@@ -299,10 +299,14 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Tests
             Assert.Equal(new[] { ("Środki trwałe", (object)100.5) }, Shown(AdditionalElementType.Basic));
             Assert.Equal(new[] { ("Rezerwy", (object)7.0) }, Shown(AdditionalElementType.User));
             Assert.Equal(new[] { ("Pozostałe", (object)3.0) }, Shown(AdditionalElementType.Other));
+            Run(vm.AddUserDetailsRowCommand, SheetCell(bilans, NameCell(bilans, Row("Bilans", "Aktywa_A"))));
+            bilans.XRows.First(x => x.AdditionalElementType == AdditionalElementType.User).DataRow["Nazwa"] = "Grunty";
+            Run(vm.SaveXMLCommand);
+            Assert.Empty(XsdErrors(Saved()));
 
-            foreach (var (type, next) in new[] { (AdditionalElementType.Basic, "Aktywa_B"), (AdditionalElementType.User, "Pasywa_B"), (AdditionalElementType.Other, null) })
+            foreach (var (type, next) in new[] { (AdditionalElementType.Basic, "Aktywa_B"), (AdditionalElementType.User, "Aktywa_B"), (AdditionalElementType.User, "Pasywa_B"), (AdditionalElementType.Other, null) })
             {
-                detail = bilans.XRows.Single(x => x.AdditionalElementType == type);
+                detail = bilans.XRows.First(x => x.AdditionalElementType == type);
                 var deleteCell = SheetCell(bilans, NameCell(bilans, detail.DataRow));
                 deleteCell.RowInfo = new RowInfo { ParentElement = detail.XPath, LastChild = bilans.XRows.SingleOrDefault(x => x.Name == next)?.XPath };
                 Run(vm.DeleteDetailsRowCommand, deleteCell);

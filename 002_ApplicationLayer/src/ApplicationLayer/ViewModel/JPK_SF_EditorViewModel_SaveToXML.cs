@@ -67,7 +67,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
         if (xrow.AdditionalElementType != AdditionalElementType.None && xrow.Parent != null)
         {
           string additElemName = xrow.InstElem.QualifiedName.Name;
-          if (xrow.AdditionalElementType == AdditionalElementType.Basic && xrow.XElem == null)
+          if (xrow.AdditionalElementType != AdditionalElementType.Occur && xrow.XElem == null)
           {
             xe = XElement.Parse(xmlGen.GetElementXMLText(xrow.InstElem));
             if (xe == null)
