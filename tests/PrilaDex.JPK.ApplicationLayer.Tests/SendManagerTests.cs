@@ -193,6 +193,41 @@ namespace PrilaDex.JPK.ApplicationLayer.Tests
             Assert.False(manager.IsJpkReportRecordInQueue(second));
         }
 
+        /// <summary>Cancels the sending when the stand-in gateway logs the given request, i.e. while it is being answered.</summary>
+        private class CancelOnRequest : StringWriter
+        {
+            private readonly string request;
+            private readonly Action cancel;
+            public CancelOnRequest(string request, Action cancel) { this.request = request; this.cancel = cancel; }
+            public override void WriteLine(string value)
+            {
+                base.WriteLine(value);
+                if (value != null && value.Contains(request))
+                    cancel();
+            }
+        }
+
+        [Fact]
+        public void Cancel_BeforeThePartsAreUploaded_DoesNotEndSent()
+        {
+            var record = Record("JPK_V7M_cancelled");
+            var output = Console.Out;
+            Console.SetOut(new CancelOnRequest("POST api/Storage/InitUploadSigned", manager.Cancel));
+            try
+            {
+                manager.SendWithAuthorizationData(new[] { record });
+                Wait();
+            }
+            finally
+            {
+                Console.SetOut(output);
+            }
+
+            var state = states[states.Count - 1];
+            Assert.True(state.InternalState != JpkStatus.Sent, state.InternalState + ": " + state.Code + " " + state.Description);
+            Assert.Contains("Błąd wrzucenia plików", state.Description);
+        }
+
         [Fact]
         public void RefusedRequest_BecomesAuthorizationErrorWithTheGatewayCode()
         {

@@ -125,7 +125,8 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
 
                     if (email.EndsWith("@mf.gov.pl") || simpleName.EndsWith(".mf.gov.pl"))
                     {
-                        if (currentCertificate.NotAfter < DateTime.Today ||
+                        if (currentCertificate == null ||
+                            currentCertificate.NotAfter < DateTime.Today ||
                             DateTime.Today < currentCertificate.NotBefore ||
                             !currentCertificate.Verify())
                         {
@@ -810,10 +811,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
                 var i = 0;
                 foreach (var requestToUploadFile in initUploadResponse.RequestToUploadFileList)
                 {
-                    if (cancelToken.IsCancellationRequested)
-                    {
-                        return;
-                    }
+                    cancelToken.ThrowIfCancellationRequested();
 
                     var webRequest = (HttpWebRequest)WebRequest.Create(requestToUploadFile.Url);
                     webRequest.Method = requestToUploadFile.Method;
@@ -1070,12 +1068,13 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
             {
                 Int32 iBuffSize = 2048; // ~2kB
                 Char[] cBuff = new Char[iBuffSize];
-                sr.Read(cBuff, 0, iBuffSize);
-
-                String uploadXml = new string(cBuff);
-                uploadXml = System.Text.RegularExpressions.Regex.Replace(uploadXml, "(<\\s*\\/?)\\s*(\\w+):(\\w+)", "$1$3");
-
-                var headerEndIndex = uploadXml.IndexOf("</Podmiot1>");
+                String uploadXml = String.Empty;
+                var headerEndIndex = -1;
+                for (int readCount; headerEndIndex < 0 && (readCount = sr.Read(cBuff, 0, iBuffSize)) > 0;)
+                {
+                    uploadXml = System.Text.RegularExpressions.Regex.Replace(uploadXml + new string(cBuff, 0, readCount), "(<\\s*\\/?)\\s*(\\w+):(\\w+)", "$1$3");
+                    headerEndIndex = uploadXml.IndexOf("</Podmiot1>");
+                }
                 var tagHeader = uploadXml.Substring(0, headerEndIndex + 11) + "</JPK>";
 
                 return XDocument.Parse(tagHeader);

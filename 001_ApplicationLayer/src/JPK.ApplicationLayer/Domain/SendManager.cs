@@ -40,8 +40,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
             this.jpkSettingsService = jpkSettingsService;
             JpkReportRecordQueue = new ConcurrentQueue<JpkReportRecord>();
             senderService = SendService.GetInstance();
-            _authorizationDataProvider = authorizationDataProvider
-                ?? throw new ArgumentNullException(nameof(authorizationDataProvider));
+            _authorizationDataProvider = authorizationDataProvider;
         }
 
         private ConcurrentQueue<JpkReportRecord> JpkReportRecordQueue { get; set;}
@@ -180,6 +179,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
                                 jpkReportState.InternalState = JpkStatus.Error;
                                 jpkReportState.Description = "Plik został już wysłany";
                                 doAction = false;
+                                OnProgresInfo(new SendProgressEventArgs("", jpkReportState, ++filesDoneCount, filesToDoCount));
                             }
 
                             if (doAction)
@@ -239,6 +239,11 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
                                         filesDoneCount += JpkReportRecordQueue.Count;
                                         JpkReportRecordQueue = new System.Collections.Concurrent.ConcurrentQueue<JpkReportRecord>();
                                     }
+                                    //pominięto z powodu błędu danych
+                                    else
+                                    {
+                                        OnProgresInfo(new SendProgressEventArgs("", jpkReportState, ++filesDoneCount, filesToDoCount));
+                                    }
                                 }
                             }
                         }
@@ -297,12 +302,14 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
             {
                 Status = SendStatus.Cancel;
                 JpkReportRecordQueue = new System.Collections.Concurrent.ConcurrentQueue<JpkReportRecord>();
+                filesToDoCount = 0;
                 OnFinalize(new SendFinalizeEventArgs { Status = SendStatus.Cancel });
             }
             catch (Exception ex)
             {
                 Status = SendStatus.Failed;
                 JpkReportRecordQueue = new System.Collections.Concurrent.ConcurrentQueue<JpkReportRecord>();
+                filesToDoCount = 0;
                 OnFinalize(new SendFinalizeEventArgs { Status = SendStatus.Failed, Exception = ex });
             }
             finally

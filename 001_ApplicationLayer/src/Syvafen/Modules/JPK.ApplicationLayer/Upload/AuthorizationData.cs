@@ -67,6 +67,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Upload
             FirstName = ob.FirstName;
             LastName = ob.LastName;
             DateOfBirth = ob.DateOfBirth;
+            Amount = ob.Amount;
         }
 
         public void Validate()

@@ -117,7 +117,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Upload
         public decimal Amount
         {
             get => Kwota;
-            set => kwotaField = value;
+            set => Kwota = value;
         }
         [XmlIgnore]
         public bool HasDataFromDeclaration { get; set; }
