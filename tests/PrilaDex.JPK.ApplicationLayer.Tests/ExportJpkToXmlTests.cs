@@ -114,6 +114,12 @@ namespace PrilaDex.JPK.ApplicationLayer.Tests
 
             Assert.Equal(2, paths.Length);
             Assert.Equal(new[] { "PLN", "EUR" }, paths.Select(f => Value(XDocument.Load(f).Root, "Faktura", "KodWaluty")));
+
+            var unsaved = new ExportJpkToXmlService(new Attendant());
+            unsaved.DetectData += (s, e) => e.Detected = true;
+            unsaved.LoadData += (s, e) => { e.Container.Add(Podmiot()); e.Container.Add(new JPKFaktura { Waluta = e.Parameters.Waluta, DataWystawienia = new DateTime(2024, 3, 5), NrDokumentu = "FV/1", Brutto = 10m }); };
+            var path = unsaved.ExportJpkReportToXmlFile(Params(ReportType.JPK_FAS, new DateTime(2024, 3, 1)));
+            Assert.Equal("PLN", Value(XDocument.Load(path).Root, "Faktura", "KodWaluty"));
         }
 
         [Fact]
@@ -137,6 +143,14 @@ namespace PrilaDex.JPK.ApplicationLayer.Tests
             Assert.Equal("2", root.Elements().Where(e => e.Name.LocalName == "Dziennik").Last().Elements().First(e => e.Name.LocalName == "LpZapisuDziennika").Value);
             Assert.Equal("50", Value(root, "KontoZapisCtrl", "SumaWinien"));
             Assert.Equal("PLN", Value(root, "Naglowek", "DomyslnyKodWaluty"));
+
+            service = Service((c, p) =>
+            {
+                c.Add(Podmiot());
+                c.Add(new JPKDziennik { NrZapisuDziennika = "1", OpisDziennika = "D", NrDowoduKsiegowego = "KP/1", RodzajDowodu = "KP", DataOperacji = new DateTime(2024, 1, 2), DataDowodu = new DateTime(2024, 1, 2), DataKsiegowania = new DateTime(2024, 1, 2), KodOperatora = "A", OpisOperacji = "Wplata", DziennikKwotaOperacji = 50m });
+            });
+            root = Load(service.ExportJpkReportToXml(Params(ReportType.JPK_KR, new DateTime(2024, 1, 1))).Single(), "http://jpk.mf.gov.pl/wzor/2016/03/09/03091/");
+            Assert.Equal("50", Value(root, "DziennikCtrl", "SumaKwotOperacji"));
         }
 
         [Fact]
@@ -149,12 +163,12 @@ namespace PrilaDex.JPK.ApplicationLayer.Tests
                 c.Add(new JPKPZWiersz { KodTowaruPZ = "T1", NazwaTowaruPZ = "Towar", IloscPrzyjetaPZ = 2m, JednostkaMiaryPZ = "szt", CenaJednPZ = 20m, WartoscPozycjiPZ = 40m });
             });
             var parameters = Params(ReportType.JPK_MAG, new DateTime(2024, 2, 1));
-            parameters.Magazyn = "MAG-1";
+            parameters.Magazyn = "MAG-1 & Co";
 
             var record = service.ExportJpkReportToXml(parameters).Single();
 
             var root = Load(record, "http://jpk.mf.gov.pl/wzor/2016/03/09/03093/");
-            Assert.Equal("MAG-1", Value(root, "Magazyn"));
+            Assert.Equal("MAG-1 & Co", Value(root, "Magazyn"));
             Assert.Equal("1", Value(root, "PZ", "PZCtrl", "LiczbaPZ"));
             Assert.Equal("40.00", Value(root, "PZ", "PZCtrl", "SumaPZ"));
         }
@@ -216,8 +230,8 @@ namespace PrilaDex.JPK.ApplicationLayer.Tests
                 c.SetFieldValue(new JpkFieldValue("P_10", 100.0));
                 c.SetLastField();
                 c.Add(new JpkV7SprzedazWiersz { NrKontrahenta = "1", NazwaKontrahenta = "K", DowodSprzedazy = "FV/1", DataWystawienia = new DateTime(2022, 1, 3), DataSprzedazy = new DateTime(2022, 1, 3), NettoPodstawowa = 100m, VatPodstawowa = 23m });
-                c.Add(new JpkV7SprzedazWiersz { NrKontrahenta = "2", NazwaKontrahenta = "K", DowodSprzedazy = "FV/2", DataWystawienia = new DateTime(2022, 1, 3), DataSprzedazy = new DateTime(2022, 1, 3), NettoObnizona1 = 100m, VatObnizona1 = 8m });
-                c.Add(new JpkV7ZakupWiersz { NrDostawcy = "3", NazwaDostawcy = "D", DowodZakupu = "Z/1", DataZakupu = new DateTime(2022, 1, 4), VatTowaryUslugi = 10m });
+                c.Add(new JpkV7SprzedazWiersz { NrKontrahenta = "2", NazwaKontrahenta = "K", DowodSprzedazy = "FV/2", DataWystawienia = new DateTime(2022, 1, 3), DataSprzedazy = new DateTime(2022, 1, 3), NettoObnizona1 = 100m, VatObnizona1 = 8m, GTU = null, OznaczeniaProcedur = null });
+                c.Add(new JpkV7ZakupWiersz { NrDostawcy = "3", NazwaDostawcy = "D", DowodZakupu = "Z/1", DataZakupu = new DateTime(2022, 1, 4), VatTowaryUslugi = 10m, OznaczeniaProcedur = null });
             });
             var parameters = new JpkV7ExportParams
             {
@@ -240,6 +254,26 @@ namespace PrilaDex.JPK.ApplicationLayer.Tests
             Assert.Equal("10", Value(root, "Ewidencja", "ZakupCtrl", "PodatekNaliczony"));
             if (type == ReportType.JPK_V7K)
                 Assert.Equal("2", Value(root, "Deklaracja", "Naglowek", "Kwartal"));
+        }
+
+        [Fact]
+        public void ExportsDepositVatOfTheNewestV7FormWithGrosze()
+        {
+            var service = Service((c, p) =>
+            {
+                c.Add(Podmiot());
+                c.Add(new JpkV7SprzedazWiersz { NrKontrahenta = "1", NazwaKontrahenta = "K", DowodSprzedazy = "FV/1", DataWystawienia = new DateTime(2026, 2, 3), VatPobranaKaucja = 12.34m });
+            });
+            var parameters = new JpkV7ExportParams
+            {
+                Type = ReportType.JPK_V7M, DataOd = new DateTime(2026, 2, 1), DataDo = new DateTime(2026, 2, 28), KodUrzedu = "1471",
+                NazwaSystemu = "Test", Folder = folder, IncludeEvidenceData = true, SubjectData = new JpkSubjectData { Email = "jan@firma.pl" }
+            };
+
+            var root = Load(service.ExportJpkReportToXml(parameters).Single(), "http://crd.gov.pl/wzor/2025/12/19/14090/");
+
+            Assert.Equal("12.34", Value(root, "Ewidencja", "SprzedazWiersz", "K_360"));
+            Assert.Equal("-12.34", Value(root, "Ewidencja", "SprzedazCtrl", "PodatekNalezny"));
         }
 
         [Fact]

@@ -32,7 +32,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Schema
         public List<JPKZOiS> ZOiS;
 
         // Dziennik zapisów
-        [XmlArrayItem("Dziennik")]
+        [XmlElement]
 		public List<JPKDziennik> Dziennik;
 
 		// Kontrola zapisów w Dzienniku

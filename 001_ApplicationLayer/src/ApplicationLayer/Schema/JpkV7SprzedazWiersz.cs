@@ -3,6 +3,7 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Xml;
 using System.Xml.Serialization;
 
 namespace PrilaDex.JPK.ApplicationLayer.Schema
@@ -151,7 +152,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Schema
             {
                 foreach (string gtu in arrGTU)
                 {
-                    this.GetType().GetField(gtu).SetValue(this, value.Contains(gtu));
+                    this.GetType().GetField(gtu).SetValue(this, value != null && value.Contains(gtu));
                 }
             }
         }
@@ -271,7 +272,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Schema
                 foreach (string oper in arrOznaczeniaProcedur)
                 {
                     Regex re = new Regex(String.Format(@"\b{0}\b", oper));
-                    this.GetType().GetField(oper).SetValue(this, re.IsMatch(value));
+                    this.GetType().GetField(oper).SetValue(this, value != null && re.IsMatch(value));
                 }
             }
         }
@@ -480,7 +481,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Schema
         {
             get
             {
-                return ExportV7DataContainer.formNumber <= 2 ? null : this.VatPobranaKaucja.ToString("0");
+                return ExportV7DataContainer.formNumber <= 2 ? null : XmlConvert.ToString(this.VatPobranaKaucja);
             }
             set { }
         }

@@ -149,7 +149,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Schema
                 foreach (string oper in arrOznaczeniaProcedur)
                 {
                     Regex re = new Regex(String.Format(@"\b{0}\b", oper));
-                    this.GetType().GetField(oper).SetValue(this, re.IsMatch(value));
+                    this.GetType().GetField(oper).SetValue(this, value != null && re.IsMatch(value));
                 }
             }
         }

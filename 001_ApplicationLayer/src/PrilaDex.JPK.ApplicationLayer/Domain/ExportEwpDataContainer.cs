@@ -64,7 +64,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
 
         public override void Add(JPKEWPWykaz data)
         {
-            if (numerWykaz == 0 && numerWiersz > 0)
+            if (numerWykaz == 0)
             {                
                 this.file.WriteString(this.serializer.GetElement("EWPCtrl").Serialize(this.JpkData.EWPCtrl));
             }

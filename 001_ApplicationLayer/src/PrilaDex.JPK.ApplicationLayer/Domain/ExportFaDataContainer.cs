@@ -63,6 +63,11 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
 
         public override void Add(JPKZamowienie data)
         {
+            if (numerZamowienie == 0 && numerFakturaWiersz == 0 && numerFaktura > 0)
+            {
+                file.SerializeElement(JpkData.FakturaCtrl);
+            }
+
             if (numerZamowienie == 0 && numerFakturaWiersz > 0)
             {
                 file.SerializeElement(JpkData.FakturaWierszCtrl);
@@ -79,6 +84,11 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
 
         public override void CollectEnd()
         {
+            if (numerFakturaWiersz == 0 && numerZamowienie == 0 && numerFaktura > 0)
+            {
+                file.SerializeElement(JpkData.FakturaCtrl);
+            }
+
             if (numerFakturaWiersz > 0 && numerZamowienie == 0)
             {
                 file.SerializeElement(JpkData.FakturaWierszCtrl);

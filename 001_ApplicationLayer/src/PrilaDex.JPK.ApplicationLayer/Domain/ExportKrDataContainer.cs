@@ -57,6 +57,11 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
 
         public override void CollectEnd()
         {
+            if (numerKontoZapis == 1)
+            {
+                file.SerializeElement(JpkData.DziennikCtrl);
+            }
+
             file.SerializeElement(JpkData.KontoZapisCtrl);
             base.CollectEnd();
         }

@@ -50,7 +50,8 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
             this.parameters = (JpkV7ExportParams)parameters;
             evidenceElementStarted = false;
             var naglowekV7 = this.JpkData.NaglowekV7;
-            naglowekV7.DataWytworzeniaJPK = new DateTime(DateTime.Now.AddTicks(-(DateTime.Now.Ticks % TimeSpan.TicksPerSecond)).Ticks);
+            var now = DateTime.Now;
+            naglowekV7.DataWytworzeniaJPK = new DateTime(now.AddTicks(-(now.Ticks % TimeSpan.TicksPerSecond)).Ticks);
             naglowekV7.NazwaSystemu = parameters.NazwaSystemu;
             naglowekV7.CelZlozenia.CelZlozenia = parameters.Korekta ? "2" : "1"; naglowekV7.CelZlozenia.poz = "P_7";
             naglowekV7.KodUrzedu = parameters.KodUrzedu;

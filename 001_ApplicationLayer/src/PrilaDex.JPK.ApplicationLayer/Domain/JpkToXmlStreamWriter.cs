@@ -3,6 +3,7 @@ using System.Text;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Xml;
+using System.Xml.Linq;
 using System.Xml.Serialization;
 using System.Reflection;
 using PrilaDex.JPK.ApplicationLayer.Schema;
@@ -187,7 +188,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
         {
             try
             {
-                value = NormalizeString(value);
+                value = new XText(NormalizeString(value)).ToString();
                 streamWriter.Write(String.Format("<{0}:{1}>{2}</{0}:{1}>", "tns", elementName, value));
             }
             catch

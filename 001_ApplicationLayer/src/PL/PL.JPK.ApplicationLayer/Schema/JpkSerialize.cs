@@ -235,6 +235,9 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
                         case JpkSimpleType.Date:
                             xmlValue = XmlValue.Get((DateTime)dataObject);
                             break;
+                        case JpkSimpleType.DateTime when dataObject is DateTime:
+                            xmlValue = XmlConvert.ToString((DateTime)dataObject, "yyyy-MM-ddTHH:mm:ss");
+                            break;
                         default:
                             xmlValue = XmlValue.Get(dataObject.ToString());
                             if (!string.IsNullOrEmpty(xmlValue))
@@ -552,7 +555,13 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
                             type.Value = attrValue.Value;
                         }
 
-                        if (SetJpkType(type))
+                        JpkSerializeElement baseType = GetType(type.SchemaType);
+                        if (baseType != null)
+                        {
+                            type.JpkType = baseType.JpkType;
+                        }
+
+                        if (SetJpkType(type) || baseType != null)
                         {
                             foreach (var other in Types.Values)
                             {

@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using System.Text;
 using System.Xml;
+using System.Xml.Linq;
 using System.Xml.Serialization;
 using System.IO;
 using PrilaDex.JPK.ApplicationLayer.Helpers;
@@ -162,7 +163,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
         {
             try
             {
-                value = NormalizeString(value);
+                value = new XText(NormalizeString(value)).ToString();
                 streamWriter.Write(string.Format("<tns:{0}>{1}</tns:{0}>",
                     elementName, value));
             }

@@ -169,7 +169,6 @@ namespace PrilaDex.JPK.ApplicationLayer.Services
             ExportDataContainer container, string filePath)
         {
             this.Progress(exportParams.ShowGUI, "Zapis informacji...");
-            if (this.SaveExported == null) return null;
             var jpkXmlBaseData = container.JpkData;
             var submittingPurpose = JpkSubmittingPurpose.Submit;
             short? sequence = null;
@@ -218,7 +217,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Services
             {
                 record.OsobaFizyczna = v7ExportParams.IsNaturalPerson;
             }
-            this.SaveExported(this, new SaveExportedEventArgs(record, exportParams.DeclarationId));
+            this.SaveExported?.Invoke(this, new SaveExportedEventArgs(record, exportParams.DeclarationId));
             return record;
         }
 
