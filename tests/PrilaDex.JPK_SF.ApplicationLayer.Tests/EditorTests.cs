@@ -99,6 +99,33 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Tests
             return cp.XMLFilePath;
         }
 
+        /// <summary>A copy of the shipped 1-2 schema folder in the scratch folder, its files (path relative to the folder) changed as given; returns the copy's XSD</summary>
+        private string SchemaCopy(string name, params (string file, Func<string, string> change)[] changes)
+        {
+            var source = Path.GetDirectoryName(sf.Xsd("1-2"));
+            var target = Path.Combine(sf.Dir, name, "1-2");
+            foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+            {
+                var relative = file.Substring(source.Length + 1);
+                var copy = Path.Combine(target, relative);
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                var text = File.ReadAllText(file);
+                foreach (var change in changes.Where(c => c.file == relative))
+                    text = change.change(text);
+                File.WriteAllText(copy, text);
+            }
+            return Path.Combine(target, Path.GetFileName(sf.Xsd("1-2")));
+        }
+
+        private const string Cfg = "JednostkaInnaWZlotych.xsd.cfg", Xsd12 = "JednostkaInnaWZlotych_v1-2.xsd";
+
+        /// <summary>The settings with a main element's View replaced by a plain table of names and values</summary>
+        private static string PlainTable(string cfg, string mainElement) =>
+            System.Text.RegularExpressions.Regex.Replace(cfg, "<" + mainElement + ">.*?</" + mainElement + ">",
+                "<" + mainElement + "><View><MinElementLevel>1</MinElementLevel><Columns><Column Name=\"Nazwa\" Title=\"Pozycja\" /><Column Name=\"Wartosc\" Title=\"Wartość\" />" +
+                "<Column Name=\"Akcje\" Type=\"System.Object\" /></Columns><Presentation><WorksheetTables><WorksheetTable Type=\"Main\" /></WorksheetTables></Presentation></View></" + mainElement + ">",
+                System.Text.RegularExpressions.RegexOptions.Singleline);
+
         private void Run(System.Windows.Input.ICommand command, object parameter = null)
         {
             Assert.True(command.CanExecute(parameter));
@@ -173,6 +200,29 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Tests
         }
 
         [Fact]
+        public void V1_Load_WithoutSchemaPath_And_MainElementWithoutSettings()
+        {
+            // no schema path given: the schema is the one of the statement's version
+            var path = CreateStatement("noschema.xml");
+            vm.SetXmlXsdFilePaths(path, null, false);
+            vm.LoadData();
+            Assert.True(SpinWait.SpinUntil(() => !vm.LoadingData && vm.IsDataLoaded, 30000));
+            Assert.Empty(errors);
+            Assert.Equal(sf.Xsd("1-2"), vm.xsdFilePath);
+            Assert.Equal(6, vm.MainElements.Count);
+
+            // a main element with no entry in the schema's settings: the statement opens all the same
+            var xsd = SchemaCopy("nosettings", (Cfg, c => System.Text.RegularExpressions.Regex.Replace(c, "<RachPrzeplywow>.*?</RachPrzeplywow>", "",
+                System.Text.RegularExpressions.RegexOptions.Singleline)));
+            ExistingStatement = new JPK_SF_EditingResult { XMLFilePath = path, XSDFilePath = xsd };
+            Run(vm.OpenXMLCommand);
+            Assert.Empty(errors);
+            Assert.Contains(vm.MainElements, m => m.Name == "RachPrzeplywow");
+            Assert.Equal("2023-12-31", Row("Naglowek", "OkresDo")["Wartosc"]);
+            Assert.Equal(6, Main("Bilans").XRows.Count);
+        }
+
+        [Fact]
         public void V2_New_And_Reload()
         {
             NewStatement = new JPK_SF_CreationResult { XMLFilePath = CreateStatement("new.xml"), XSDFilePath = sf.Xsd("1-2") };
@@ -218,6 +268,51 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Tests
 
             Open(vm.xmlFilePath);
             Assert.Equal("=1000+234.5", Main("Bilans").Cells.Single(c => c.DataRow == Row("Bilans", "Aktywa_A") && c.Column == "KwotaA").Formula);
+        }
+
+        [Fact]
+        public void V4_Save_ValueColumnDecimals_InEachCulture_KeepsFilledPartOfOptionalElement()
+        {
+            // amounts and the attachment's file shown as rows of names and values
+            var xsd = SchemaCopy("plain", (Cfg, c => PlainTable(PlainTable(c, "RachPrzeplywow"), "DodatkoweInformacjeIObjasnienia")));
+            var (culture, threadCulture) = (System.Globalization.CultureInfo.DefaultThreadCurrentCulture, Thread.CurrentThread.CurrentCulture);
+            try
+            {
+                foreach (var name in new[] { "", "pl-PL" })
+                {
+                    var c = System.Globalization.CultureInfo.GetCultureInfo(name);
+                    System.Globalization.CultureInfo.DefaultThreadCurrentCulture = Thread.CurrentThread.CurrentCulture = c;
+                    var path = CreateStatement("plain" + name + ".xml", choice: new ElementChoice("RachPrzeplywow", "RachPrzeplywow", "PrzeplywyPosr", "RachPrzeplywow"));
+                    var doc = XDocument.Load(path);
+                    XElement Leaf(XDocument d, string parent, string leaf) =>
+                        d.Descendants().First(e => e.Name.LocalName == parent).Elements().Single(e => e.Name.LocalName == leaf);
+                    Leaf(doc, "PrzeplywyPosr", "KwotaA").Value = "12";
+                    Leaf(doc, "PrzeplywyPosr", "KwotaB").Value = "-3.5";
+                    Leaf(doc, "Plik", "Zawartosc").Value = "";
+                    doc.Save(path);
+                    ExistingStatement = new JPK_SF_EditingResult { XMLFilePath = path, XSDFilePath = xsd };
+                    Run(vm.OpenXMLCommand);
+                    Assert.Empty(errors);
+
+                    DataRow Value(string leaf) => Main("RachPrzeplywow").XRows.Single(x => x.XElem.Name.LocalName == leaf).DataRow;
+                    Assert.Equal(name == "" ? "12.00" : "12,00", Value("KwotaA")["Wartosc"]);
+                    Assert.Equal(name == "" ? "-3.50" : "-3,50", Value("KwotaB")["Wartosc"]);
+                    Value("KwotaB")["Wartosc"] = name == "" ? "-7.25" : "-7,25";
+                    Run(vm.SaveXMLCommand);
+
+                    var saved = Saved();
+                    Assert.Equal(("12.00", "-7.25"), (Leaf(saved, "PrzeplywyPosr", "KwotaA").Value, Leaf(saved, "PrzeplywyPosr", "KwotaB").Value));
+                    Assert.Equal("Nazwa", Leaf(saved, "Plik", "Nazwa").Value);
+                    Assert.Empty(messages);
+                    Assert.Empty(XsdErrors(saved));
+                    Assert.Empty(errors);
+                }
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.DefaultThreadCurrentCulture = culture;
+                Thread.CurrentThread.CurrentCulture = threadCulture;
+            }
         }
 
         [Fact]
@@ -345,6 +440,32 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Tests
         }
 
         [Fact]
+        public void V3_AddOccurRow_OfRepeatedSequence()
+        {
+            // P_2 repeated as a sequence instead of as an element
+            var xsd = SchemaCopy("sequence", (Xsd12, x => x.Replace("<xsd:element name=\"P_2\" type=\"dtsf:TTekst\" minOccurs=\"0\" maxOccurs=\"unbounded\"/>",
+                "<xsd:sequence minOccurs=\"0\" maxOccurs=\"unbounded\"><xsd:element name=\"P_2\" type=\"dtsf:TTekst\"/></xsd:sequence>")));
+            ExistingStatement = new JPK_SF_EditingResult { XMLFilePath = CreateStatement("sequence.xml"), XSDFilePath = xsd };
+            Run(vm.OpenXMLCommand);
+            Assert.Empty(errors);
+            var intro = Main("WprowadzenieDoSprawozdaniaFinansowego");
+            var first = Row("WprowadzenieDoSprawozdaniaFinansowego", "P_2");
+            Assert.NotNull(intro.XRows.Single(x => x.Name == "P_2").SequenceElement);
+
+            Run(vm.AddOccurRowCommand, SheetCell(intro, NameCell(intro, first)));
+
+            var rows = intro.XRows.Where(x => x.Name == "P_2").ToList();
+            Assert.Equal(2, rows.Count);
+            first["Wartosc"] = "pierwsza";
+            rows[1].DataRow["Wartosc"] = "druga";
+            Run(vm.SaveXMLCommand);
+
+            Assert.Equal(new[] { "pierwsza", "druga" }, Saved().Descendants().Where(e => e.Name.LocalName == "P_2").Select(e => e.Value));
+            Assert.Empty(XsdErrors(Saved()));
+            Assert.Empty(errors);
+        }
+
+        [Fact]
         public void V3_ChoiceSelector_SwitchesNipToKrs()
         {
             Open(CreateStatement("choice.xml"));
@@ -458,6 +579,28 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Tests
 
             Assert.Empty(printed);
             Assert.Equal("2024-03-31", Text(Saved(), "Naglowek", "DataSporzadzenia"));
+            Assert.Empty(XsdErrors(Saved()));
+            Assert.Empty(errors);
+        }
+
+        [Fact]
+        public void V6_Field_OfOptionalElementMissingFromStatement()
+        {
+            var xsd = SchemaCopy("optionalfield", (Xsd12, x => x.Replace("<xsd:element name=\"DataSporzadzenia\" type=\"xsd:date\"/>",
+                "<xsd:element name=\"DataSporzadzenia\" type=\"xsd:date\" minOccurs=\"0\"/>")));
+            var path = CreateStatement("nodate.xml");
+            var doc = XDocument.Load(path);
+            doc.Descendants().Single(e => e.Name.LocalName == "DataSporzadzenia").Remove();
+            doc.Save(path);
+            ExistingStatement = new JPK_SF_EditingResult { XMLFilePath = path, XSDFilePath = xsd };
+
+            Run(vm.OpenXMLCommand);
+            Assert.Empty(errors);
+            Assert.Null(Main("Naglowek").ViewPresentationParams.Fields.Single().Value);
+            Assert.Equal("2023-12-31", Row("Naglowek", "OkresDo")["Wartosc"]);
+            Run(vm.SaveXMLCommand);
+
+            Assert.DoesNotContain(Saved().Descendants(), e => e.Name.LocalName == "DataSporzadzenia");
             Assert.Empty(XsdErrors(Saved()));
             Assert.Empty(errors);
         }

@@ -133,10 +133,10 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
 
                     if (field is not null)
                         
-                        field.SetValue(name , subelement.Value, field.HasEditor() ? xRow : null);
+                        field.SetValue(name , subelement?.Value, field.HasEditor() ? xRow : null);
                     else
                         
-                        fieldContent.SetContent(subelement.Value, xRow);
+                        fieldContent.SetContent(subelement?.Value, xRow);
 
                     isContent = false;
                 }

@@ -52,7 +52,8 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
         foreach (var v in fieldValues)
         {
           XElemRow xerow = v.Key as XElemRow;
-          xerow.XElem.Value = (field.IsEmpty ? string.Empty : v.Value);
+          if (xerow.XElem != null)
+            xerow.XElem.Value = (field.IsEmpty ? string.Empty : v.Value);
         }
       }
 
@@ -206,7 +207,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
             if (valueCell != null && valueCell.Type == typeof(decimal))
             {
               decimal val;
-              if (decimal.TryParse(dataRow[mainElement.ViewParams.NameOfValueColumn].ToString(), NumberStyles.AllowDecimalPoint, CultureInfo.CurrentCulture, out val))
+              if (decimal.TryParse(dataRow[mainElement.ViewParams.NameOfValueColumn].ToString(), NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign, CultureInfo.CurrentCulture, out val))
               {
                 InstanceElement xelemsch = xelem != null ? xrow.InstElem.GetChild(xelem.Name.LocalName) as InstanceElement : null;
                 XmlSchemaDatatype sdt = xelemsch?.SchemaElement?.ElementSchemaType?.Datatype;

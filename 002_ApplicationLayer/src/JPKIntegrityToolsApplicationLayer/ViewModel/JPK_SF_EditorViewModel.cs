@@ -378,7 +378,9 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
 
             WaitIndicatorText = "Ładowanie definicji";
             FetchXmlAndXsdFilePathsFromArgs();
-            VerifyXmlAndXsdFilesAreSupplied();
+            // bez ścieżki schematu pliki są weryfikowane po odnalezieniu schematu sprawozdania (LoadXmlDoc)
+            if (!string.IsNullOrEmpty(xsdFilePath))
+                VerifyXmlAndXsdFilesAreSupplied();
             mainElements.Clear();
             LoadMainElementsDataAsync();
         }
@@ -493,8 +495,8 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
             try
             {
                 documentContext.LoadContext(xmlFilePath);
-                PrepeareXMLConfigsRepositories();
                 xmlDoc = LoadXmlDoc();
+                PrepeareXMLConfigsRepositories();
                 FetchMainElements(true, true);
             }
             catch (Exception ex)
@@ -668,7 +670,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
                     if (ie != null)
                     {
                         var xel = LoadConfigForElement("/" + ie.XPath.GetLastElementFromXPath());
-                        isPassTrough = xel.Element("PassThrough") != null;
+                        isPassTrough = xel?.Element("PassThrough") != null;
                     }
 
                     if (ie != null && !isPassTrough)

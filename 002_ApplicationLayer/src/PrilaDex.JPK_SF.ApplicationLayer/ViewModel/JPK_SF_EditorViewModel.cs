@@ -41,9 +41,9 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
         private static string TryFixDecimalValue(string value, Type valueType)
         {
             if (valueType != typeof(decimal)) return value;
-            if (!decimal.TryParse(value, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out var decValue))
+            if (!decimal.TryParse(value, NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out var decValue))
                 return value;
-            return decValue.ToString();
+            return decValue.ToString("F", CultureInfo.CurrentCulture);
         }
 
         /// <summary>
@@ -386,7 +386,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
             {
                 if (ie.SchemaElement.Name.Contains(currMainElement.ViewParams.PositionNumberSeparator))
                 {
-                    positionNumber = ie.SchemaElement.Name.Split('_').Last();
+                    positionNumber = ie.SchemaElement.Name.Split(new[] { currMainElement.ViewParams.PositionNumberSeparator }, StringSplitOptions.None).Last();
                 }
                 else if (!currMainElement.ViewParams.PositionNumberSeparatorMustExist.Value)
                 {

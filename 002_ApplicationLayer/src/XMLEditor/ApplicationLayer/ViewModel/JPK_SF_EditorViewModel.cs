@@ -62,13 +62,13 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
 										}
 										foreach (XElemRow childOccursVariable in optionalChildren)
 										{
-											if (string.IsNullOrWhiteSpace(childOccursVariable.XElem.Value))
+											if (childOccursVariable.XElem != null && string.IsNullOrWhiteSpace(childOccursVariable.XElem.Value))
 											{
 												XElemRow optionalRow = mainElement.XRows.FirstOrDefault((XElemRow x) => x.DataRow == childOccursVariable.DataRow);
 												emptyRows.Add(optionalRow);
 											}
 										}
-										if (!nonOptionalChildren.Any((XElemRow x) => !string.IsNullOrWhiteSpace(x.XElem.Value)))
+										if (!nonOptionalChildren.Any((XElemRow x) => !string.IsNullOrWhiteSpace(x.XElem?.Value)))
 										{
 											XElemRow nonOptionalRow = mainElement.XRows.FirstOrDefault((XElemRow x) => x.DataRow == childRow.DataRow);
 											emptyRows.Add(nonOptionalRow);
@@ -80,7 +80,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
 										}
 									}
 								}
-								else if (rows.Any((XElemRow r) => string.IsNullOrWhiteSpace(r.XElem.Value)))
+								else if (rows.Any() && rows.All((XElemRow r) => string.IsNullOrWhiteSpace(r.XElem?.Value)))
 								{
 									isEmptyOptional = true;
 								}

@@ -203,7 +203,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
                     
                     int i = 0;
                     // żeby nie generować w nieskończoność
-                    if (element.SchemaElement.Parent is XmlSchemaChoice)
+                    if (element?.SchemaElement.Parent is XmlSchemaChoice)
                     {
                         i = mainElement.XRows.Where(
                             x => CutLastIdx(parentElemRow.Parent.XPath).Equals(CutLastIdx(x.Parent.XPath))
@@ -358,14 +358,11 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
                             if (parentElemRow.AdditionalElementRootName.StartsWith("PozycjaUszczegolawiajaca_") && !parentElemRow.AdditionalElementRootName.Equals("PozycjaUszczegolawiajaca_1"))
                             {
                                 // to nie jest pierwszy "PozycjaUszczegolawiajaca" tej grupy, więc filtrowanie nie będzie konieczne
-                                do
+                                while (parentXRowsIndex + 1 + xTreeRowIndex < mainElement.XRows.Count
+                                    && mainElement.XRows[parentXRowsIndex + 1 + xTreeRowIndex].Level >= parentElemRow.Level + 1)
                                 {
                                     xTreeRowIndex++;
-                                    if (parentXRowsIndex + 1 + xTreeRowIndex == mainElement.XRows.Count)
-                                    {
-                                        break;
-                                    }
-                                } while (mainElement.XRows[parentXRowsIndex + 1 + xTreeRowIndex].Level >= parentElemRow.Level + 1);
+                                }
                             }
                             else if (parentElemRow.AdditionalElementRootName.Equals("PozycjaUszczegolawiajaca"))
                             {
