@@ -28,27 +28,34 @@ namespace JpkSfExample
                 new JPK_SFSchemaNamesMapRepository(configCache, schemaRepository), configCache, redirection);
             var conversionService = new JPK_SF_ReportConversionService(reportsRepository, schemaRepository, schemaUseService);
 
-            var report = XDocument.Load(reportPath);
-            var ident = reportsRepository.GetJpkReportIdent(report);
-            Console.WriteLine($"Statement {Path.GetFileName(reportPath)}: {ident.KodSprawozdania} ({ident.KodSystemowy}), variant {ident.WariantSprawozdania}, schema version {ident.WersjaSchemy}");
-            Console.WriteLine($"  entity kind {ident.RodzajJednostki}, amounts {ident.StatusPrezentacjiKwot}, schema {schemaUseService.GetXmlSchemaPath(reportPath)}");
-
-            if (conversionService.IsReportInHighestAvailableVersion(report) || !conversionService.IsConversionAvailable(report))
+            try
             {
-                Console.WriteLine("  no conversion to do");
-                return;
+                var report = XDocument.Load(reportPath);
+                var ident = reportsRepository.GetJpkReportIdent(report);
+                Console.WriteLine($"Statement {Path.GetFileName(reportPath)}: {ident.KodSprawozdania} ({ident.KodSystemowy}), variant {ident.WariantSprawozdania}, schema version {ident.WersjaSchemy}");
+                Console.WriteLine($"  entity kind {ident.RodzajJednostki}, amounts {ident.StatusPrezentacjiKwot}, schema {schemaUseService.GetXmlSchemaPath(reportPath)}");
+
+                if (conversionService.IsReportInHighestAvailableVersion(report) || !conversionService.IsConversionAvailable(report))
+                {
+                    Console.WriteLine("  no conversion to do");
+                    return;
+                }
+
+                var converted = conversionService.Convert(report);
+                var convertedPath = args.Length > 1 ? args[1]
+                    : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Path.GetFileNameWithoutExtension(reportPath) + "_converted.xml");
+                converted.Save(convertedPath);
+
+                var newIdent = reportsRepository.GetJpkReportIdent(converted);
+                var xsdPath = schemaUseService.GetXmlSchemaPath(convertedPath);
+                converted.Validate(schemaSetSource.GetSchemaSet(xsdPath), (s, e) => throw e.Exception);
+                Console.WriteLine($"Converted to schema version {newIdent.WersjaSchemy}, written to {convertedPath}");
+                Console.WriteLine($"  valid against {xsdPath}");
             }
-
-            var converted = conversionService.Convert(report);
-            var convertedPath = args.Length > 1 ? args[1]
-                : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Path.GetFileNameWithoutExtension(reportPath) + "_converted.xml");
-            converted.Save(convertedPath);
-
-            var newIdent = reportsRepository.GetJpkReportIdent(converted);
-            var xsdPath = schemaUseService.GetXmlSchemaPath(convertedPath);
-            converted.Validate(schemaSetSource.GetSchemaSet(xsdPath), (s, e) => throw e.Exception);
-            Console.WriteLine($"Converted to schema version {newIdent.WersjaSchemy}, written to {convertedPath}");
-            Console.WriteLine($"  valid against {xsdPath}");
+            finally
+            {
+                configCache.CloseAll();
+            }
         }
     }
 }

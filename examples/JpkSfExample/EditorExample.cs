@@ -41,7 +41,8 @@ namespace JpkSfExample
                 editor.GetAllFormulas = () => new Dictionary<string, string>();
 
                 editor.OpenXMLCommand.Execute(null);
-                SpinWait.SpinUntil(() => !editor.LoadingData && editor.IsDataLoaded, 30000);
+                if (!SpinWait.SpinUntil(() => !editor.LoadingData && editor.IsDataLoaded, 30000) || editor.XmlDoc == null)
+                    throw new InvalidOperationException("Editor: the statement " + xmlFilePath + " was not loaded");
                 Console.WriteLine($"Editor: opened {editor.xmlFilePath}, tabs: {string.Join(", ", editor.MainElements.Select(m => m.Name))}");
 
                 var bilans = editor.MainElements.First(m => m.Name == "Bilans");

@@ -85,8 +85,14 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
                 var removedKwotaB1 = documentContext.CreationParameters?.OptionalKwotaB1Remove ?? false
                     ? RemoveOptionalKwotaB1Elements()
                     : null;
-                xmlDoc.Save(xmlFilePath);
-                RestoreOptionalKwotaB1Elements(removedKwotaB1);
+                try
+                {
+                    xmlDoc.Save(xmlFilePath);
+                }
+                finally
+                {
+                    RestoreOptionalKwotaB1Elements(removedKwotaB1);
+                }
                 IsNewDocument = false;
             }
             catch (Exception ex)
@@ -161,8 +167,8 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
         {
             foreach (var element in xmlDoc.Descendants().Where(e => !e.HasElements))
             {
-                var incorrect = element.Value.FirstOrDefault(c => !XmlConvert.IsXmlChar(c) && !char.IsSurrogate(c));
-                if (incorrect != default(char))
+                var incorrect = element.Value.Where(c => !XmlConvert.IsXmlChar(c) && !char.IsSurrogate(c)).Cast<char?>().FirstOrDefault();
+                if (incorrect != null)
                     throw new XmlSchemaValidationException(string.Format("Element '{0}' zawiera niedozwolony znak (kod {1}).", element.Name.LocalName, (int)incorrect));
             }
         }

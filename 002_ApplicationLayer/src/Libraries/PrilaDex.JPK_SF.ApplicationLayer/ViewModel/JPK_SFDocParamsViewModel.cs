@@ -297,8 +297,8 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
 				MinDate = StartDate = period.StartDate;
 				MaxDate = EndDate = period.EndDate;
 
-                ReloadAccountingSystems();
                 ReloadSchemaUIElements();
+                ReloadAccountingSystems();
 			}
 			if (UseCompanyStructures)
 			{
@@ -593,7 +593,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
 			try {
 				if (existingJPK_SFParameters == null) {
                     this.creationResult = new JPK_SF_CreationResult();
-					this.creationResult.AccountingPeriod = (SelectedPeriod == null) ? new AccountingPeriod() : SelectedPeriod;
+					this.creationResult.AccountingPeriod = (SelectedPeriod == null) ? new AccountingPeriod() : new AccountingPeriod { FinancialYearId = SelectedPeriod.FinancialYearId, Name = SelectedPeriod.Name };
 					this.creationResult.AccountingPeriod.StartDate = StartDate;
 					this.creationResult.AccountingPeriod.EndDate = EndDate;
 					this.creationResult.AmountStatus = AmountZL ? AmountPresentationStatus.Zloty : AmountPresentationStatus.ThousandPLN;
@@ -833,7 +833,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
         private static string DefaultRZiS = string.Empty;
         private void SetDefaultRZiS()
         {
-            if (existingJPK_SFParameters != null)
+            if (existingJPK_SFParameters != null || SchemaUIElements == null)
                 return;
 
             if (DefaultRZiS.Equals("Porównawczy"))
