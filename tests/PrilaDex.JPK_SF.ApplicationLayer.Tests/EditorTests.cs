@@ -316,6 +316,34 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Tests
         }
 
         [Fact]
+        public void V4_Save_OptionalElementWithAllChoices_ChildRowWithoutElement()
+        {
+            // P_1 optional and checked as an element with all choices; its firm's name optional, shown as a field and missing from the statement
+            var xsd = SchemaCopy("choices",
+                (Xsd12, x => x.Replace("<xsd:element name=\"P_1\">", "<xsd:element name=\"P_1\" minOccurs=\"0\">")),
+                (Path.Combine("Imports", "StrukturyDanychSprFin_v1-2.xsd"), x => x.Replace("<xsd:element name=\"NazwaFirmy\" type=\"dtsf:TTekst\"/>",
+                    "<xsd:element name=\"NazwaFirmy\" type=\"dtsf:TTekst\" minOccurs=\"0\"/>")),
+                (Cfg, c => c.Replace("<string>P_1D</string>", "<string>P_1D</string><string>P_1A</string>").Replace(
+                    "<Presentation><WorksheetTables><WorksheetTable Type=\"Main\" /></WorksheetTables></Presentation>\n    </View>\n  </WprowadzenieDoSprawozdaniaFinansowego>",
+                    "<Presentation><WorksheetTables><WorksheetTable Type=\"Main\" /></WorksheetTables><Fields><Field XmlElement=\"NazwaFirmy\" /></Fields></Presentation>\n    </View>\n  </WprowadzenieDoSprawozdaniaFinansowego>")));
+            var path = CreateStatement("choices.xml");
+            var doc = XDocument.Load(path);
+            doc.Descendants().Single(e => e.Name.LocalName == "NazwaFirmy").Remove();
+            doc.Save(path);
+            ExistingStatement = new JPK_SF_EditingResult { XMLFilePath = path, XSDFilePath = xsd };
+            Run(vm.OpenXMLCommand);
+            Assert.Empty(errors);
+            Assert.Contains(Main("WprowadzenieDoSprawozdaniaFinansowego").XRows, x => x.Name == "NazwaFirmy" && x.XElem == null);
+
+            Run(vm.SaveXMLCommand);
+
+            Assert.Empty(errors);
+            Assert.Equal("Gmina", Text(Saved(), "WprowadzenieDoSprawozdaniaFinansowego", "P_1", "P_1A", "Siedziba", "Gmina"));
+            Assert.Equal("1111111111", Text(Saved(), "WprowadzenieDoSprawozdaniaFinansowego", "P_1", "P_1D", "NIP"));
+            Assert.Empty(XsdErrors(Saved()));
+        }
+
+        [Fact]
         public void V4_ValidateWithXsd_ReportsInvalidValue()
         {
             Open(CreateStatement("invalid.xml"));
