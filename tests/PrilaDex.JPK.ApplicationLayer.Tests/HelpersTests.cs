@@ -32,6 +32,10 @@ namespace PrilaDex.JPK.ApplicationLayer.Tests
                 Assert.True(credentials.Write);
                 Assert.Empty(Directory.GetFiles(folder));
 
+                File.WriteAllText(Path.Combine(folder, "test.txt"), "notatki");
+                Assert.True(FileHelper.GetPathCredentials(folder).Write);
+                Assert.Equal("notatki", File.ReadAllText(Path.Combine(folder, "test.txt")));
+
                 credentials = FileHelper.GetPathCredentials(Path.Combine(folder, "brak"));
                 Assert.False(credentials.Exist);
                 Assert.False(credentials.Write);

@@ -68,6 +68,27 @@ namespace PrilaDex.JPK.ApplicationLayer.Tests
         }
 
         [Fact]
+        public void LoadPaths_KeepsSiblingFoldersWithALongerName_SkipsInactiveOnes_AndAdjustPathsDropsOnlyTheRemovedFolder()
+        {
+            foreach (var name in new[] { "arch", "arch2", "old" })
+                using (var writer = new StreamWriter(Path.Combine(Dir(name, "Bramka"), "JPK_FA.xml.state")))
+                    new XmlSerializer(typeof(JpkReportState)).Serialize(writer, new JpkReportState { Module = "FK", Repository = "FIRMA4" });
+            var settings = new SendJpkSettings { DocumentsPath = Dir("docs") };
+            settings.DocumentsPathsArchivalList.Add(new ArchivalPath { Path = Dir("arch"), Active = 1 });
+            settings.DocumentsPathsArchivalList.Add(new ArchivalPath { Path = Dir("arch2"), Active = 1 });
+            settings.DocumentsPathsArchivalList.Add(new ArchivalPath { Path = Dir("old"), Active = 0 });
+
+            JpkReportsPathCache.LoadPaths("FK", "FIRMA4", settings);
+
+            Assert.Equal(new[] { Dir("arch"), Dir("arch2") }, WaitFor("FK", "FIRMA4", 3).OrderBy(p => p));
+
+            settings.DocumentsPathsArchivalList.RemoveAt(0);
+            JpkReportsPathCache.AdjustPaths(settings);
+
+            Assert.Equal(new[] { Dir("arch2") }, JpkReportsPathCache.Set.Get("FK", "FIRMA4"));
+        }
+
+        [Fact]
         public void LoadPath_TakesContextFromStateFilesOrFromModuleAndRepositoryFolderNames()
         {
             var root = Dir("root");

@@ -126,8 +126,9 @@ namespace PrilaDex.JPK.ApplicationLayer.Tests
             service.AddNewArchivalPath(Dir("ARCH"));
             service.AddNewArchivalPath(Dir("docs", "FIRMA1", "HM"));
             service.AddNewArchivalPath(Dir("old"));
+            service.AddNewArchivalPath(Dir("docs2"));
 
-            Assert.Equal(new[] { Dir("arch") + ":1", Dir("docs") + ":1", Dir("old") + ":1" }, Paths(service.ReadSettings()));
+            Assert.Equal(new[] { Dir("arch") + ":1", Dir("docs") + ":1", Dir("docs2") + ":1", Dir("old") + ":1" }.OrderBy(p => p), Paths(service.ReadSettings()));
         }
 
         [Fact]

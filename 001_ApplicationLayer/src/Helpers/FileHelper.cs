@@ -31,9 +31,10 @@ namespace PrilaDex.JPK.ApplicationLayer.Helpers
 
             if (exist)
             {
+                var testFile = Path.Combine(path, Path.GetRandomFileName());
                 try
                 {
-                    using (FileStream fs = File.Create(Path.Combine(path, "test.txt")))
+                    using (FileStream fs = File.Create(testFile))
                     {
                         write = true;
                     }
@@ -43,9 +44,9 @@ namespace PrilaDex.JPK.ApplicationLayer.Helpers
                 }
                 finally
                 {
-                    if(File.Exists(Path.Combine(path, "test.txt")))
+                    if(File.Exists(testFile))
                     {
-                        File.Delete(Path.Combine(path, "test.txt"));
+                        File.Delete(testFile);
                     }
                 }
             }

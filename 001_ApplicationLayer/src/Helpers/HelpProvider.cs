@@ -32,23 +32,24 @@ namespace PrilaDex.JPK.ApplicationLayer.Helpers
 
         public static void ShowHelpTopic(string helpTopic, string moduleC = null, string moduleV = null, string moduleP = null)
         {
+            string moduleCode = moduleC ?? ModuleCode, productLine = moduleP ?? ProductLine;
             if (helpTopic == "143500" || helpTopic == "143501" || helpTopic == "143502" || helpTopic == "143503" || helpTopic == "143504")
             {
-                if (ProductLine == "ERP")
+                if (productLine == "ERP")
                     helpTopic = "143500";
-                else if (ModuleCode == "fp")
+                else if (moduleCode == "fp")
                     helpTopic = "143501";
-                else if (ModuleCode == "hm")
+                else if (moduleCode == "hm")
                     helpTopic = "143502";
-                else if (ModuleCode == "fk")
+                else if (moduleCode == "fk")
                     helpTopic = "143503";
-                else if (ModuleCode == "mk")
+                else if (moduleCode == "mk")
                     helpTopic = "143504";
             }
             else
             {
-                ModuleCode = "ede";
-                ProductLine = "Lorvomex";
+                moduleCode = moduleC ?? "ede";
+                productLine = moduleP ?? "Lorvomex";
                 if (string.IsNullOrEmpty(ModuleVersion))
                     ModuleVersion = "2021";
             }
@@ -56,7 +57,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Helpers
 
             string helpPath;
             if (ApplicationLayer.Helpers.HelpProvider.OnlineHelp)
-                helpPath = String.Join("/", GetHelpURL(), ModuleCode, ProductLine, (moduleV != null? moduleV:ModuleVersion), helpTopic);
+                helpPath = String.Join("/", GetHelpURL(), moduleCode, productLine, (moduleV != null? moduleV:ModuleVersion), helpTopic);
             else
                 helpPath = ApplicationLayer.Helpers.HelpProvider.Helpfile;
 

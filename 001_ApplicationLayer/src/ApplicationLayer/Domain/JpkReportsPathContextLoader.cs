@@ -63,12 +63,12 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
             {
                 if (!System.IO.Directory.Exists(path))
                     continue;
-                if (!path.EndsWith(System.IO.Path.DirectorySeparatorChar + "Bramka", StringComparison.InvariantCultureIgnoreCase) && System.IO.Directory.GetFiles(path, "*.xml", System.IO.SearchOption.TopDirectoryOnly).Length != 0)
+                if (!path.EndsWith(System.IO.Path.DirectorySeparatorChar + "Bramka", StringComparison.InvariantCultureIgnoreCase))
                 {
                     try
                     {
                         var gateFolder = System.IO.Path.Combine(path, "Bramka");
-                        if (!System.IO.Directory.Exists(gateFolder))
+                        if (!System.IO.Directory.Exists(gateFolder) && System.IO.Directory.GetFiles(path, "*.xml", System.IO.SearchOption.TopDirectoryOnly).Length != 0)
                             System.IO.Directory.CreateDirectory(gateFolder);
                     }
                     catch { }
@@ -96,7 +96,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
 
         HashSet<string> JpkReportsBranches(SendJpkSettings settings)
         {
-            List<string> paths = settings.DocumentsPathsArchivalList.Select(k => k.Path).ToList();
+            List<string> paths = settings.DocumentsPathsArchivalList.Where(k => k.Active == 1).Select(k => k.Path).ToList();
 
             if (context.IsEmpty())
                 paths.Add(settings.DocumentsPath);
@@ -195,12 +195,10 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
         {
             var output = new HashSet<string>(StringComparer.InvariantCultureIgnoreCase);
             var sorted = new SortedSet<string>(paths, StringComparer.InvariantCultureIgnoreCase);
-            var previous = string.Empty;
+            var separator = System.IO.Path.DirectorySeparatorChar;
             foreach (var path in sorted)
             {
-                if (previous != string.Empty)
-                    if (path.StartsWith(previous, StringComparison.InvariantCultureIgnoreCase)) continue;
-                previous = path;
+                if (output.Any(branch => branch != string.Empty && path.StartsWith(branch.TrimEnd(separator) + separator, StringComparison.InvariantCultureIgnoreCase))) continue;
                 output.Add(path);
             }
             return output;
@@ -239,7 +237,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
                     {
                         if (bramka)
                         {
-                            var index = path.IndexOf(System.IO.Path.DirectorySeparatorChar + "Bramka", StringComparison.InvariantCultureIgnoreCase);
+                            var index = path.LastIndexOf(System.IO.Path.DirectorySeparatorChar + "Bramka", StringComparison.InvariantCultureIgnoreCase);
                             output.Add(path.Substring(0, index));
                         }
                         continue;
@@ -279,7 +277,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
             public HashSet<string> Paths(string key)
             {
                 if (!paths.ContainsKey(key))
-                    paths[key] = new HashSet<string>(StringComparer.InvariantCultureIgnoreCase);
+                    return new HashSet<string>(StringComparer.InvariantCultureIgnoreCase);
                 return paths[key];
             }
 
@@ -289,7 +287,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
 
                 foreach (var set in paths)
                 {
-                    set.Value.RemoveWhere(p => p.StartsWith(path, StringComparison.InvariantCultureIgnoreCase));
+                    set.Value.RemoveWhere(p => p.Equals(path, StringComparison.InvariantCultureIgnoreCase) || p.StartsWith(path.TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar, StringComparison.InvariantCultureIgnoreCase));
                     if (set.Value.Count == 0)
                         toRemove.Add(set.Key);
                 }

@@ -108,7 +108,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
         {
             var settings = ReadSettings();
             var tggPath = settings.DocumentsPath;
-            if (newPath.StartsWith(tggPath, StringComparison.InvariantCultureIgnoreCase))
+            if (!string.IsNullOrEmpty(tggPath) && newPath.StartsWith(tggPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.InvariantCultureIgnoreCase))
                 newPath = tggPath;
 
             var founded = settings.DocumentsPathsArchivalList.Where(a => String.Compare(newPath, a.Path, StringComparison.InvariantCultureIgnoreCase) == 0).FirstOrDefault();
