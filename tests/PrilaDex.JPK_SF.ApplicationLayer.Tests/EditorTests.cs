@@ -384,6 +384,30 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Tests
         }
 
         [Fact]
+        public void V5_ImportStatement_MainElementMissingInTarget_UserAsked()
+        {
+            var source = XDocument.Load(CreateStatement("source.xml"));
+            var target = CreateStatement("target.xml");
+            var doc = XDocument.Load(target);
+            doc.Root.Elements().Single(e => e.Name.LocalName == "RachPrzeplywow").Remove();
+            doc.Save(target);
+            Open(target);
+            ImportParam = new JPK_SF_ImportSFParam { DocumentSource = source };
+            ImportParam.SourceElemPaths.Add(new JPK_SF_ImportSourceElementParam
+            {
+                ElementPath = "/tns:JednostkaInnaWZlotych/tns:RachPrzeplywow", ElementName = "RachPrzeplywow", ParentName = "JednostkaInnaWZlotych"
+            });
+            answer = UserResponse.No;
+
+            Run(vm.ImportXMLCommand);
+
+            var question = messages.Single();
+            Assert.Equal((MessageType.Question, PossibleActions.YesNo), (question.Type, question.PossibleActions));
+            Assert.Contains("RachPrzeplywow", question.Message);
+            Assert.Empty(errors);
+        }
+
+        [Fact]
         public void V5_ImportCsv_AmountsInGridAndCompanyData()
         {
             Open(CreateStatement("csv.xml"));

@@ -105,6 +105,8 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Tests
             Assert.True(sf.Redirection.GetRedirection(string.Empty, ref config, ref element));
             Assert.Equal(Path.Combine(Path.GetDirectoryName(sf.Xsd("1-2")), "JednostkaInnaWZlotych.xsd.cfg"), config.XmlFilePath);
             Assert.Equal("//tns:P_1D/dtsf:NIP", config.GetObject<XmlValidationParams>("/XmlValidationParams").FieldsToValidate.Single().NIP);
+            // a config named without folder or version: found in the newest version folder that has it
+            Assert.Equal(Path.Combine(Path.GetDirectoryName(sf.Xsd("1-2")), "JednostkaInnaWZlotych.xsd.cfg"), sf.ConfigCache.Get("JednostkaInnaWZlotych.xsd.cfg").XmlFilePath);
 
             // names shown to the user: common UIElementsMap.cfg of the highest version
             var names = sf.NamesMap.GetUINamesMap4Schema(sf.Xsd("1-0"));
@@ -156,6 +158,12 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Tests
             converted.Validate(sf.SchemaSetSource.GetSchemaSet(sf.Xsd("1-2")), (s, e) => throw e.Exception);
             Assert.True(sf.Conversion.IsReportInHighestAvailableVersion(converted));
             Assert.Null(sf.Conversion.Convert(converted));
+
+            // a statement kind that the newest version folder has no schema for: no conversion to offer
+            var small = XDocument.Load(sf.WriteReport10(file: "mala.xml"));
+            small.Root.Name = small.Root.Name.Namespace + "JednostkaMalaWZlotych";
+            small.Descendants().Single(e => e.Name.LocalName == "KodSprawozdania").Value = "SprFinJednostkaMalaWZlotych";
+            Assert.False(sf.Conversion.IsConversionAvailable(small));
         }
 
         [Fact]
@@ -178,6 +186,16 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Tests
             Assert.False(declared.ContainsKey("p1"));
             Assert.False(declared.ContainsKey("xmlns"));
             Assert.StartsWith("<tns:JednostkaInnaWZlotych", converted.Root.ToString());
+
+            // a schema that declares the xsi prefix too: the report's xsi declaration stays, once
+            var xsd = Path.Combine(sf.Dir, Path.GetFileName(sf.Xsd("1-0")));
+            File.WriteAllText(xsd, File.ReadAllText(sf.Xsd("1-0")).Replace("<xsd:schema ", "<xsd:schema xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" "));
+            Directory.CreateDirectory(Path.Combine(sf.Dir, "Imports"));
+            foreach (var import in Directory.GetFiles(Path.Combine(Path.GetDirectoryName(sf.Xsd("1-0")), "Imports")))
+                File.Copy(import, Path.Combine(sf.Dir, "Imports", Path.GetFileName(import)));
+            converted = sf.NamespaceConverter.LoadXmlDocAndConvert(xml, xsd);
+            Assert.Equal("http://www.w3.org/2001/XMLSchema-instance", converted.Root.Attributes().Single(a => a.IsNamespaceDeclaration && a.Name.LocalName == "xsi").Value);
+            Assert.Equal("urn:jpk-sf:JednostkaInnaWZlotych:1-0", converted.Root.GetNamespaceOfPrefix("tns").NamespaceName);
         }
 
         private string WriteCsv(params string[] lines)
@@ -219,6 +237,13 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Tests
                 var repo = new CompanyDataFileRepository(sf.DocumentContext, new FileUI(csv)) { AskForData = true };
                 Assert.Equal("Zakład Łąka Sp. z o.o.", repo.GetCompanyData().Name);
                 Assert.Equal(csv, repo.FilePath);
+
+                // the same file read on a system whose decimal separator is a dot
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+                var dotReader = new JpkSFCsvReader();
+                dotReader.ReadAll(csv);
+                Assert.Equal(new[] { 1500.25m, 200m }, dotReader.BalanacePositions.Select(p => p.CurrentValue));
+                Assert.Equal(-10.5m, dotReader.ProfitLossPositions[0].CurrentValue);
             }
             finally
             {

@@ -89,6 +89,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.DTO
             }
             Cells.AddRange(ci);
             Rows.Add(newRow);
+            Cells.RemoveAll(x => oldEmptyRow != null && x.DataRow == oldEmptyRow);
             oldEmptyRow?.Delete();
             AcceptChanges();
             return ci;
@@ -172,7 +173,10 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.DTO
             }
             if (xDescription != null || xFileName != null || xContent != null)
             {
-                Add(xDescription, xFileName, xContent, xElemRows);
+                if (this.Add(xDescription, xFileName, xContent, xElemRows) != null)
+                {
+                    result++;
+                }
             }
             return result;
         }
@@ -284,7 +288,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.DTO
                 if (AttachmentsData.ContainsKey(row))
                 {
                     JPK_SF_Attachment jPK_SF_Attachment = AttachmentsData[row];
-                    XElement x = new XElement(elem);
+                    XElement x = elem != null ? new XElement(elem) : null;
                     if (x == null)
                     {
                         throw new Exception("Błędna konfiguracja - brak definicji załączników.");

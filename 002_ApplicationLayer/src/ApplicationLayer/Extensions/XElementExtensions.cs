@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Concurrent;
 using System.Linq;
 using System.Xml.Linq;
 using System.Xml.Serialization;
@@ -6,6 +8,11 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Extensions
 {
     public static class XElementExtensions
     {
+        private static readonly ConcurrentDictionary<Tuple<Type, string, string>, XmlSerializer> serializers = new ConcurrentDictionary<Tuple<Type, string, string>, XmlSerializer>();
+
+        private static XmlSerializer GetSerializer(Type type, string rootName, string rootNamespace)
+            => serializers.GetOrAdd(Tuple.Create(type, rootName, rootNamespace), key => new XmlSerializer(type, new XmlRootAttribute(rootName) { Namespace = rootNamespace }));
+
         /// <summary>
         /// Odczytuje obiekt zapisany w elemencie (XmlSerializer, element główny o nazwie elementu)
         /// </summary>
@@ -14,7 +21,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Extensions
             if (element == null)
                 return default(T);
 
-            var serializer = new XmlSerializer(typeof(T), new XmlRootAttribute(element.Name.LocalName) { Namespace = element.Name.NamespaceName });
+            var serializer = GetSerializer(typeof(T), element.Name.LocalName, element.Name.NamespaceName);
             using (var reader = element.CreateReader())
             {
                 return (T)serializer.Deserialize(reader);
@@ -31,7 +38,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Extensions
             namespaces.Add(string.Empty, string.Empty);
             using (var writer = doc.CreateWriter())
             {
-                new XmlSerializer(typeof(T), new XmlRootAttribute(elementName)).Serialize(writer, value, namespaces);
+                GetSerializer(typeof(T), elementName, null).Serialize(writer, value, namespaces);
             }
             return doc.Root;
         }

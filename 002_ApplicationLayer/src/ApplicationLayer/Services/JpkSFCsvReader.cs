@@ -400,15 +400,15 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Services
             var value = new ImportedFinancialStatementValue();
             value.PositionNumber = columns[1];
             decimal dValue = 0;
-            if (decimal.TryParse(columns[2], NumberStyles.Any, CultureInfo.CurrentCulture, out dValue))
+            if (decimal.TryParse(columns[2], NumberStyles.Any, new CultureInfo("pl-PL", false), out dValue))
             {
                 value.CurrentValue = dValue;
             }
-            if (decimal.TryParse(columns[3], NumberStyles.Any, CultureInfo.CurrentCulture, out dValue))
+            if (decimal.TryParse(columns[3], NumberStyles.Any, new CultureInfo("pl-PL", false), out dValue))
             {
                 value.PreviousValue = dValue;
             }
-            if (decimal.TryParse(columns[4], NumberStyles.Any, CultureInfo.CurrentCulture, out dValue))
+            if (decimal.TryParse(columns[4], NumberStyles.Any, new CultureInfo("pl-PL", false), out dValue))
             {
                 value.TransformedPreviousValue = dValue;
             }

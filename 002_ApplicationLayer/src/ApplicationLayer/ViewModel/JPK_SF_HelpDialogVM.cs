@@ -42,20 +42,17 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
                 }
                 else
                 {
-                    if (!string.IsNullOrEmpty(fileVersion))
+                    foreach (var dir in GetConfigsDirectoriesForAvailableVersionsDescending())
                     {
-                        foreach (var dir in GetConfigsDirectoriesForAvailableVersionsDescending())
+                        if (string.IsNullOrEmpty(fileVersion) 
+                            || String.Compare(GetConfigDirectoryFileVersionInt(dir), fileVersion) <= 0
+                            )
                         {
-                            if (string.IsNullOrEmpty(fileVersion) 
-                                || String.Compare(GetConfigDirectoryFileVersionInt(dir), fileVersion) <= 0
-                                )
+                            var path = Path.Combine(dir, fileName);
+                            if (File.Exists(path))
                             {
-                                var path = Path.Combine(dir, fileName);
-                                if (File.Exists(path))
-                                {
-                                    filePath = path;
-                                    break;              // file found
-                                }
+                                filePath = path;
+                                break;              // file found
                             }
                         }
                     }
@@ -77,10 +74,10 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
         public void Close(string fileName)
         {
             fileName = fileName.ToLower();
-            if (_cache.ContainsKey(fileName))
+            foreach (var id in _cache.Keys.Where(k => k == fileName || k.EndsWith(", " + fileName)).ToList())
             {
-                _cache[fileName].CloseXMLFile();
-                _cache.Remove(fileName);
+                _cache[id].CloseXMLFile();
+                _cache.Remove(id);
             }
         }
 

@@ -100,6 +100,7 @@ namespace PrilaDex.JPK_SF.Interfaces.DTO
                         DoNotProcessElements.Add(element.Name);
                     continue;
                 }
+                DoNotProcessElements.Remove(element.Name);
 
                 // wybór w elemencie; wybór podrzędny (ParentChoice) - w elemencie-pozycji wyboru nadrzędnego (Group)
                 foreach (var choice in element.Choices.Where(c => c.SelectedItem != null))

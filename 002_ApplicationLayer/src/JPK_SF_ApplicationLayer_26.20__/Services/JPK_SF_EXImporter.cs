@@ -227,7 +227,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Services
             else
             {
                 XElement parent = documentSource.XPathSelectElement(elementParam.ElementPath, _namespaceManager).Parent;
-                if (parent != null && _listMainElementData.Where(e => e.ViewParams.AdditionalElements.Any(a => a.Name.Equals(parent.Parent.Name.LocalName))).Any())
+                if (parent?.Parent != null && _listMainElementData.Where(e => e.ViewParams.AdditionalElements.Any(a => a.Name.Equals(parent.Parent.Name.LocalName))).Any())
                 {
                     elementParam.ElementName = parent.Name.LocalName;
                     elementParam.ElementPath = parent.GetXPath();

@@ -43,7 +43,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Services
             {
                 if (!string.IsNullOrEmpty(name.Name))
                 {
-                    doc.Root.Add(new XAttribute(XNamespace.Xmlns + name.Name, name.Namespace));
+                    doc.Root.SetAttributeValue(XNamespace.Xmlns + name.Name, name.Namespace);
                 }
             }
 

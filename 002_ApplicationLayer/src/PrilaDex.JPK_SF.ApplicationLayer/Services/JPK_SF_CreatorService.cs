@@ -319,7 +319,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Services
                         }
                         else
                         {
-                            if (xeSueName.Descendants().FirstOrDefault(e => e.Name.LocalName == i.Name) == null)
+                            if (xeSueName == null || xeSueName.Descendants().FirstOrDefault(e => e.Name.LocalName == i.Name) == null)
                             {
                                 continue;
                             }

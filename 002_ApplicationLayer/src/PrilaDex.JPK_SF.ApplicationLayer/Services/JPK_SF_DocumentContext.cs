@@ -49,7 +49,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Services
 
                     if (CreationParameters.Choices.Any(ch => ch.SchemaParent == null))
                     {
-                        CreationParameters.Choices.ForEach(x => { x.SchemaParent = String.Empty; });
+                        CreationParameters.Choices.ForEach(x => { x.SchemaParent = x.SchemaParent ?? String.Empty; });
                     }
 
                     PrintOptions = repo.GetObject<JPK_SF_PrintCustomOptions>("/PrintOptions");

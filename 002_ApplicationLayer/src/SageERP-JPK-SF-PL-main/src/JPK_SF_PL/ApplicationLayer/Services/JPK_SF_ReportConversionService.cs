@@ -132,7 +132,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Services
                 .FirstOrDefault(si => si.Kind.Kind == reportIdent.RodzajJednostki && si.AmountPresentation == reportIdent.StatusPrezentacjiKwot);
 
             var availibleSchemaForReport = GetConversions(report);
-            return availibleSchemaForReport != null && availibleSchemaForReport.Any(c => c.Version == highestVersionSchemaToApply.Version);
+            return availibleSchemaForReport != null && highestVersionSchemaToApply != null && availibleSchemaForReport.Any(c => c.Version == highestVersionSchemaToApply.Version);
         }
     }
 }
