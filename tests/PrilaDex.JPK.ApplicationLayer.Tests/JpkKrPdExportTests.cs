@@ -10,6 +10,7 @@ using DocumentFormat.OpenXml.Spreadsheet;
 using PrilaDex.Common.Application;
 using PrilaDex.Common.Interfaces;
 using PrilaDex.JPK.ApplicationLayer.Domain;
+using PrilaDex.JPK.ApplicationLayer.Helpers;
 using PrilaDex.JPK.ApplicationLayer.Interface;
 using PrilaDex.JPK.ApplicationLayer.Schema;
 using PrilaDex.JPK.ApplicationLayer.Schema.JPK_KR_PD;
@@ -203,6 +204,11 @@ namespace PrilaDex.JPK.ApplicationLayer.Tests
 
             var unsupported = service.ExportJpkReportToExcel(new JpkExportParams { Type = ReportType.JPK_KR }, XmlReader.Create(new MemoryStream(xml)), new MemoryStream());
             Assert.Equal(ExcelExportResult.Status.Error, unsupported.ExportStatus);
+
+            // a yes/no value in a row with the alternate background gets that row's background
+            var flag = OpenXmlSaxHelper.CreateCell(2, 3, true);
+            Assert.Equal(CellValues.Boolean, flag.DataType.Value);
+            Assert.Equal(9U, flag.StyleIndex.Value);
         }
     }
 }

@@ -25,6 +25,8 @@ namespace PrilaDex.JPK.ApplicationLayer.Helpers
 
         public string ValidateXml(TextReader xsdTextReader, TextReader xmlTextReader)
         {
+            sbErrors.Clear();
+            errors = 0;
             try
             {
                 XmlSchemaSet schema = new XmlSchemaSet();

@@ -318,7 +318,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Helpers
 
             if (altBkgColor)
             {
-                cell.StyleIndex += 10;
+                cell.StyleIndex = cell.StyleIndex == null ? 9U : cell.StyleIndex + 10;
             }
 
             return cell;

@@ -32,16 +32,18 @@ namespace PrilaDex.JPK.ApplicationLayer.Services
 
         public void ExportReportToExcel(XmlReader xmlReader, Stream xlsxStream)
         {
-            var workbook = new Workbook();
-            workbook.BeginUpdate();
-            this.sheetColumns.Clear();
-            this.currentRow.Clear();
+            using (var workbook = new Workbook())
+            {
+                workbook.BeginUpdate();
+                this.sheetColumns.Clear();
+                this.currentRow.Clear();
 
-            ProcessXml(xmlReader, workbook);
-            FinalizeWorkbook(workbook);
+                ProcessXml(xmlReader, workbook);
+                FinalizeWorkbook(workbook);
             
-            workbook.EndUpdate();
-            workbook.SaveDocument(xlsxStream, DevExpress.Spreadsheet.DocumentFormat.Xlsx);
+                workbook.EndUpdate();
+                workbook.SaveDocument(xlsxStream, DevExpress.Spreadsheet.DocumentFormat.Xlsx);
+            }
         }
 
         private void ProcessXml(XmlReader reader, Workbook workbook)
@@ -494,9 +496,9 @@ namespace PrilaDex.JPK.ApplicationLayer.Services
         private decimal? TryParseDecimal(string value)
         {
             if (string.IsNullOrWhiteSpace(value)) return null;
-            if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.CurrentCulture, out decimal res))
+            if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal res))
                 return res;
-            if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out res))
+            if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.CurrentCulture, out res))
                 return res;
             return null;
         }

@@ -62,7 +62,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Services
 						{
 							continue; // ignore
 						}
-						var fixedPart = rowIndex > _MaxExcelSheetRows;
+						var fixedPart = sheetName == eleName && rowIndex > _MaxExcelSheetRows;
 						if (sheetName != eleName || fixedPart)
 						{
 							if (writer != null)
