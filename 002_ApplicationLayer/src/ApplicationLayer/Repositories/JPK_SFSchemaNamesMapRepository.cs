@@ -47,7 +47,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Repositories
                 if (File.Exists(commonNamesMapConfigPath))
                 {
                     var configRepo = configRepositoryCache?.Get(commonNamesMapConfigPath);
-                    uiCommonNamesMap = (JPK_SFUINamesMap)configRepo?.GetObject<JPK_SFUINamesMap>("/JPK_SFUINamesMap");
+                    uiCommonNamesMap = configRepo?.GetObject<JPK_SFUINamesMap>("/JPK_SFUINamesMap");
                 }
             }
             

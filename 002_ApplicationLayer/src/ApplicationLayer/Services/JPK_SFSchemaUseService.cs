@@ -177,8 +177,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Services
             if (kindName == null)
                 return AmountPresentationStatus.NoAmonts;
 
-            var status = Interfaces.Helpers.JpkCompanyKindHelper.GetAmountStatusFromUnprocessedCompanyKindName(kindName);
-            return status;
+            return Interfaces.Helpers.JpkCompanyKindHelper.GetAmountStatusFromUnprocessedCompanyKindName(kindName);
         }
 
         private static string GetJPKCompanyKindUnprocessedNameFromSchema(XDocument doc)
@@ -337,7 +336,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Services
             InstanceGroup instanceElement = elements.FirstOrDefault();
 
             while (instanceElement != null && instanceElement.GetChild("Naglowek") == null)
-                instanceElement = instanceElement.Parent as InstanceGroup;
+                instanceElement = instanceElement.Parent;
 
             var header = instanceElement as InstanceElement;
             if (header != null)

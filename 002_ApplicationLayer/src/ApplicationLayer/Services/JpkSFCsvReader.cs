@@ -274,20 +274,16 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Services
                             this.ParseCompanyData(cols);
                             break;
                         case DataType_Balance:
-                            var balanceData = this.ParseFinancialStatementData(cols);
-                            _balanaceValues.Add(balanceData);
+                            _balanaceValues.Add(this.ParseFinancialStatementData(cols));
                             break;
                         case DataType_ProfitLoss:
-                            var pLData = this.ParseFinancialStatementData(cols);
-                            _profitLossValues.Add(pLData);
+                            _profitLossValues.Add(this.ParseFinancialStatementData(cols));
                             break;
                         case DataType_CashFlow:
-                            var cashFlowData = this.ParseFinancialStatementData(cols);
-                            _cashFlowValues.Add(cashFlowData);
+                            _cashFlowValues.Add(this.ParseFinancialStatementData(cols));
                             break;
                         case DataType_ChangesInEquity:
-                            var changesInEquityData = this.ParseFinancialStatementData(cols);
-                            _changesInEquityValues.Add(changesInEquityData);
+                            _changesInEquityValues.Add(this.ParseFinancialStatementData(cols));
                             break;
                     }
                 }

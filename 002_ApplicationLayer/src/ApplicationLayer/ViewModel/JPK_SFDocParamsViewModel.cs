@@ -151,8 +151,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
 			get {
                 if (!_tmp_companyKinds.ContainsKey(AmountStatus))
 				{
-					IList<CompanyUIItem> empty = new CompanyUIItem[]{};
-					return empty;
+					return new CompanyUIItem[]{};
 				}
 				return _tmp_companyKinds[AmountStatus];
 			}

@@ -435,7 +435,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
                         {
                             if (AdditionalElementType.User == type)
                             {
-                                newRow[mainElement.ViewParams.NameOfNameColumn] = CellInfo.GetFormatedTextForTemplateCell(TemplateType.UserAdditionalElement, new List<string>(new List<string> { "", "", "", "", "" }));
+                                newRow[mainElement.ViewParams.NameOfNameColumn] = CellInfo.GetFormatedTextForTemplateCell(TemplateType.UserAdditionalElement, new List<string> { "", "", "", "", "" });
                                 cellInfo.TemplateType = TemplateType.UserAdditionalElement;
                             }
                             else

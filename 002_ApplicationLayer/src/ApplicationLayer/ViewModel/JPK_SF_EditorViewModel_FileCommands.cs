@@ -103,7 +103,7 @@ using System;
                         //load company data from csv
                         if (reader.CompanyData != null)
                             foreach (ICompanyDataFormulaRepository repo in this.companyDataFormulaRepositories.Where(x => x != null && x is IExternalData<CompanyData>))
-                                (repo as IExternalData<CompanyData>).SetData(reader.CompanyData);
+                                repo.SetData(reader.CompanyData);
                         //load balance data from csv
                         if (reader.BalanacePositions.Count > 0 || reader.ProfitLossPositions.Count > 0)
                         {

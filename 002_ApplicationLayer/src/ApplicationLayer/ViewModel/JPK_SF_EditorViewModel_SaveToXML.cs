@@ -63,7 +63,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
       for (int i = 0; i < mainElement.XRows.Count; i++)
       {
         XElemRow xrow = mainElement.XRows[i];
-        System.Data.DataRow dataRow = xrow.DataRow as System.Data.DataRow;
+        System.Data.DataRow dataRow = xrow.DataRow;
         XElement xe = xrow.XElem;
         if (xrow.AdditionalElementType != AdditionalElementType.None && xrow.Parent != null)
         {
