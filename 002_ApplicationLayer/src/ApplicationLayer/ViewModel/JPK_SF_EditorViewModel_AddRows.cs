@@ -201,28 +201,28 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
                         targetIndex = mainElement.Table.Rows.IndexOf(targetElement.DataRow);
                     }
                     
-                    int i = 0;
+                    int multiPosition = 0;
                     // żeby nie generować w nieskończoność
                     if (element?.SchemaElement.Parent is XmlSchemaChoice)
                     {
-                        i = mainElement.XRows.Where(
+                        multiPosition = mainElement.XRows.Where(
                             x => CutLastIdx(parentElemRow.Parent.XPath).Equals(CutLastIdx(x.Parent.XPath))
                             ).Count() + 1;
                     }
                     else
                     {
-                        i = mainElement.XRows.Where(
+                        multiPosition = mainElement.XRows.Where(
                             x => CutLastIdx(parentElemRow.XPath).Equals(CutLastIdx(x.XPath))
                             ).Count() + 1;
                     }
-                    AddRowForElement(parentElemRow.Parent, parentElemRow.InstanceGroup, parentElemRow.Level, xmlConfigRepository, xsdConfigRepository, redirection, i, targetIndex, true, cell);
+                    AddRowForElement(parentElemRow.Parent, parentElemRow.InstanceGroup, parentElemRow.Level, xmlConfigRepository, xsdConfigRepository, redirection, multiPosition, targetIndex, true, cell);
 
                     sequenceElement = null;
                     int liczbaWierszyPo = mainElement.Table.Rows.Count;
-                    int liczbaWierszyDoSwaicowana = liczbaWierszyPo - liczbaWierszyPrzed;
+                    int liczbaWierszyDodanych = liczbaWierszyPo - liczbaWierszyPrzed;
                     if (ElementInserting != null)
                     {
-                        ElementInserting(mainElement, cell.Worksheet, targetIndex, targetIndex + liczbaWierszyDoSwaicowana - 1, true);
+                        ElementInserting(mainElement, cell.Worksheet, targetIndex, targetIndex + liczbaWierszyDodanych - 1, true);
                     }
                 }
             }
@@ -292,10 +292,10 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
 
                     sequenceElement = null;
                     int liczbaWierszyPo = mainElement.Table.Rows.Count;
-                    int liczbaWierszyDoSwaicowana = liczbaWierszyPo - liczbaWierszyPrzed;
+                    int liczbaWierszyDodanych = liczbaWierszyPo - liczbaWierszyPrzed;
                     if (ElementInserting != null)
                     {
-                        ElementInserting(mainElement, cell.Worksheet, targetIndex, targetIndex + liczbaWierszyDoSwaicowana - 1, true);
+                        ElementInserting(mainElement, cell.Worksheet, targetIndex, targetIndex + liczbaWierszyDodanych - 1, true);
                     }
 
                     CellInfo valueCell = currMainElement.Cells.FirstOrDefault(x => x.Column == mainElement.ViewParams.NameOfValueColumn && x.DataRow.ItemArray[0].ToString() == instanceElement.Documentation);

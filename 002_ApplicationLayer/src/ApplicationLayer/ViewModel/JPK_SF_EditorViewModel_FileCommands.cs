@@ -193,12 +193,12 @@ using System;
                 {
                     try
                     {
-                        JPK_SF_EditingResult jpk_sf_creationResult = uiService.LoadExistingJPK_SF();
-                        if (jpk_sf_creationResult == null
-                            || String.IsNullOrEmpty(jpk_sf_creationResult.XMLFilePath) || String.IsNullOrEmpty(jpk_sf_creationResult.XSDFilePath))
+                        JPK_SF_EditingResult jpk_sf_editingResult = uiService.LoadExistingJPK_SF();
+                        if (jpk_sf_editingResult == null
+                            || String.IsNullOrEmpty(jpk_sf_editingResult.XMLFilePath) || String.IsNullOrEmpty(jpk_sf_editingResult.XSDFilePath))
                             return;
 
-                        SetXmlXsdFilePaths(jpk_sf_creationResult.XMLFilePath, jpk_sf_creationResult.XSDFilePath, false);
+                        SetXmlXsdFilePaths(jpk_sf_editingResult.XMLFilePath, jpk_sf_editingResult.XSDFilePath, false);
                         LoadData();
                     }
                     catch (Exception ex)

@@ -197,10 +197,10 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
                         {
                             if (field.DBName != null && row.Table.Columns.Contains(field.DBName))
                             {
-                                var dbName = row[field.DBName];
-                                if (dbName != null)
+                                var columnValue = row[field.DBName];
+                                if (columnValue != null)
                                 {
-                                    if (!(dbName is DBNull)) // nie jest null
+                                    if (!(columnValue is DBNull)) // nie jest null
                                     {
                                         var valueType = GetXElementDataTypeFromInstanceElement(childXElem, ie);
                                         if (valueType != null)
@@ -212,7 +212,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
                                                 instXPath);
                                         }
                                     }
-                                    else if (dbName is DBNull && type == AdditionalElementType.Basic)
+                                    else if (columnValue is DBNull && type == AdditionalElementType.Basic)
                                     {
                                         AddTextValueToRow(row, currMainElement.ViewParams.NameOfNameColumn,
                                             ((XElement) childXElement.FirstNode).Value,

@@ -159,9 +159,9 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
                 }
                 else if (templateValues != null && fm.Item != null)
                 {
-                  int i1 = Convert.ToInt16(fm.Item);
-                  if (i1 < templateValues.Count)
-                    xelem.Value = templateValues[i1];
+                  int itemIndex = Convert.ToInt16(fm.Item);
+                  if (itemIndex < templateValues.Count)
+                    xelem.Value = templateValues[itemIndex];
                 }
               }
             }
