@@ -146,17 +146,17 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
 			uiCommonNamesMap = schemaNamesMapRepository.GetCommonUINamesMap();
 		}
 
-        private readonly Dictionary<AmountPresentationStatus, IList<CompanyUIItem>> _tmp_companyKinds = new Dictionary<AmountPresentationStatus, IList<CompanyUIItem>>();
+        private readonly Dictionary<AmountPresentationStatus, IList<CompanyUIItem>> _companyKindsByAmountStatus = new Dictionary<AmountPresentationStatus, IList<CompanyUIItem>>();
 		public IList<CompanyUIItem> CompanyKinds {
 			get {
-                if (!_tmp_companyKinds.ContainsKey(AmountStatus))
+                if (!_companyKindsByAmountStatus.ContainsKey(AmountStatus))
 				{
 					return new CompanyUIItem[]{};
 				}
-				return _tmp_companyKinds[AmountStatus];
+				return _companyKindsByAmountStatus[AmountStatus];
 			}
 			set {
-                _tmp_companyKinds[AmountStatus] = value;
+                _companyKindsByAmountStatus[AmountStatus] = value;
 				RaisePropertyChanged("CompanyKinds");
 			}
 		}
@@ -638,9 +638,9 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
                 if (!letUserChoice || this.UserChoiceNeeded(_schemaVersion12ChoiceMessage))
                 {
                     var status = this.AmountZL ? AmountPresentationStatus.Zloty : AmountPresentationStatus.ThousandPLN;
-                    var schemaInfo = new JPK_SFCompanyKind(this.SelectedCompanyKind.Name, this.SelectedCompanyKind.Name);
-                    var f = this.schemaRepository.GetSchemaDirectoryPathForVersion("1-2");
-                    xsdFilePath = this.schemaUseService.GetSchemaFilePath(schemaInfo, status, f);
+                    var companyKind = new JPK_SFCompanyKind(this.SelectedCompanyKind.Name, this.SelectedCompanyKind.Name);
+                    var schemaDirectoryPath = this.schemaRepository.GetSchemaDirectoryPathForVersion("1-2");
+                    xsdFilePath = this.schemaUseService.GetSchemaFilePath(companyKind, status, schemaDirectoryPath);
                 }
             }
             return xsdFilePath;
@@ -661,23 +661,23 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
 
 		private void ReloadSchemaUIElements()
 		{
-			var c = new List<SchemaUIElement>(this.schemaUseService.GetSchemaUIElements(GetXSDFilePathForSelectedCompanyKind(false)).ToArray());
+			var elements = new List<SchemaUIElement>(this.schemaUseService.GetSchemaUIElements(GetXSDFilePathForSelectedCompanyKind(false)).ToArray());
 
 			if (existingJPK_SFParameters != null)
 			{
-				this.schemaUseService.InjectExistingParameters2List(c, existingJPK_SFParameters);
+				this.schemaUseService.InjectExistingParameters2List(elements, existingJPK_SFParameters);
 			}
 
 			if(!PreparingNewParams || Restoring)
 			{
-				foreach (var d in c) {
-					d.Enabled = false;
-					foreach (var schemaUIElementChoice in d.Choices) {
+				foreach (var element in elements) {
+					element.Enabled = false;
+					foreach (var schemaUIElementChoice in element.Choices) {
 						schemaUIElementChoice.Enabled = false;
 					}
 				}
 			}
-			SchemaUIElements = c;
+			SchemaUIElements = elements;
 			RaisePropertyChanged("SchemaUIElements");
 		}
 
@@ -736,11 +736,11 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
 
 		private void LoadCompanyKinds(IList<JPK_SF_SchemaInfo> source)
 		{
-			_tmp_companyKinds.Clear();
+			_companyKindsByAmountStatus.Clear();
 			if (source == null) {
 				return;
 			}
-			_tmp_companyKinds.Add(
+			_companyKindsByAmountStatus.Add(
 			    AmountPresentationStatus.ThousandPLN,
 			    source.Where(schemaInfo => schemaInfo.AmountPresentation == AmountPresentationStatus.ThousandPLN && !String.Equals(schemaInfo.Kind.Kind, "JPK", StringComparison.OrdinalIgnoreCase))
 			          .Select(schemaInfo => new CompanyUIItem
@@ -751,7 +751,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
 			                                    SchemaFilePath = schemaInfo.FilePath
 			                                })
 			          .ToArray());
-			_tmp_companyKinds.Add(
+			_companyKindsByAmountStatus.Add(
 			    AmountPresentationStatus.Zloty,
 			    source.Where(schemaInfo => schemaInfo.AmountPresentation == AmountPresentationStatus.Zloty && !String.Equals(schemaInfo.Kind.Kind, "JPK", StringComparison.OrdinalIgnoreCase))
 			          .Select(schemaInfo => new CompanyUIItem
@@ -765,25 +765,25 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
 
 			if (uiCommonNamesMap != null)
 			{
-				foreach (var kind in _tmp_companyKinds.Values)
+				foreach (var kind in _companyKindsByAmountStatus.Values)
 				{
 					
 					foreach (var kindEl in kind)
 					{
-						var a = uiCommonNamesMap.SingleElements.SingleOrDefault(s => s.SchemaElementName == kindEl.Name);
-						if (a != null)
+						var namesMapElement = uiCommonNamesMap.SingleElements.SingleOrDefault(s => s.SchemaElementName == kindEl.Name);
+						if (namesMapElement != null)
 						{
-							if (!string.IsNullOrEmpty(a.UIElementName))
+							if (!string.IsNullOrEmpty(namesMapElement.UIElementName))
 							{
-								kindEl.NameUI = a.UIElementName;
+								kindEl.NameUI = namesMapElement.UIElementName;
 							}
-							kindEl.Default = a.Default;
+							kindEl.Default = namesMapElement.Default;
 						}
 					}
 				}
 			}
-			_tmp_companyKinds[AmountPresentationStatus.Zloty] = _tmp_companyKinds[AmountPresentationStatus.Zloty].OrderBy( item => item.NameUI).ToList();
-			_tmp_companyKinds[AmountPresentationStatus.ThousandPLN] = _tmp_companyKinds[AmountPresentationStatus.ThousandPLN].OrderBy( item => item.NameUI).ToList();
+			_companyKindsByAmountStatus[AmountPresentationStatus.Zloty] = _companyKindsByAmountStatus[AmountPresentationStatus.Zloty].OrderBy( item => item.NameUI).ToList();
+			_companyKindsByAmountStatus[AmountPresentationStatus.ThousandPLN] = _companyKindsByAmountStatus[AmountPresentationStatus.ThousandPLN].OrderBy( item => item.NameUI).ToList();
 			RaisePropertyChanged("CompanyKinds");
 
 		}
@@ -792,10 +792,10 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
 		{
 			CompanyUIItem forTYS = null;
 			CompanyUIItem forZL = null;
-			if(_tmp_companyKinds.ContainsKey(AmountPresentationStatus.ThousandPLN))
-                forTYS = _tmp_companyKinds[AmountPresentationStatus.ThousandPLN].FirstOrDefault(x => x.Name == _SelectedCompanyKind.Name && !string.IsNullOrEmpty(x.SchemaFileName));
-			if (_tmp_companyKinds.ContainsKey(AmountPresentationStatus.Zloty))
-                forZL = _tmp_companyKinds[AmountPresentationStatus.Zloty].FirstOrDefault(x => x.Name == _SelectedCompanyKind.Name && !string.IsNullOrEmpty(x.SchemaFileName));
+			if(_companyKindsByAmountStatus.ContainsKey(AmountPresentationStatus.ThousandPLN))
+                forTYS = _companyKindsByAmountStatus[AmountPresentationStatus.ThousandPLN].FirstOrDefault(x => x.Name == _SelectedCompanyKind.Name && !string.IsNullOrEmpty(x.SchemaFileName));
+			if (_companyKindsByAmountStatus.ContainsKey(AmountPresentationStatus.Zloty))
+                forZL = _companyKindsByAmountStatus[AmountPresentationStatus.Zloty].FirstOrDefault(x => x.Name == _SelectedCompanyKind.Name && !string.IsNullOrEmpty(x.SchemaFileName));
             if (forTYS == null && forZL == null)
 			{
 				throw new ArgumentException("'" + _SelectedCompanyKind.NameUI + "' nie spełnia przyjętych założeń dotyczących jednostek.");
@@ -879,9 +879,9 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
 				throw new ArgumentException("Status firmy nie został określony w sprawozdaniu.");
 			}
 
-			var schemaInfo = new JPK_SFCompanyKind(cp.CompanyKind, cp.CompanyKind);
+			var companyKind = new JPK_SFCompanyKind(cp.CompanyKind, cp.CompanyKind);
             var directoryPath = this.SchemaDirectoryPath;
-			var xsdFilePath = schemaUseService.GetSchemaFilePath(schemaInfo, cp.AmountStatus, directoryPath);
+			var xsdFilePath = schemaUseService.GetSchemaFilePath(companyKind, cp.AmountStatus, directoryPath);
 			var fileName1 = Path.GetFileName(xsdFilePath);
 
 			var version = schemaRepository.GetSchemaVersionFromDirectory(xsdFilePath);
