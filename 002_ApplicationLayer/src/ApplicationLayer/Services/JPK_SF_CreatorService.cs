@@ -53,14 +53,14 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Services
 
                 var path = JPK_SF_FileNameService.GetSchemaConfigName(cp.XSDFilePath);
 
-                string namespaceOfTasksXsd = String.Empty;
+                string redirectedElementQName = String.Empty;
 
                 XElement xeCfg = null;
                 try
                 {
                     var configRepo = configRepositoryCache.Get(path);
 
-                    xmlConfigRedirectionService.GetRedirection(String.Empty, ref configRepo, ref namespaceOfTasksXsd);
+                    xmlConfigRedirectionService.GetRedirection(String.Empty, ref configRepo, ref redirectedElementQName);
 
                     xeCfg = configRepo.GetElement("/XmlGeneratorParams");
                 }
@@ -241,11 +241,11 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Services
 
                 if (_PeriodableCompanyKinds.Any(s => cp.CompanyKind.Contains(s)))
                 {
-                    var financialYear = accountingService.GetFinancialYears();
+                    var financialYears = accountingService.GetFinancialYears();
 
-                    if (financialYear != null && financialYear.Any())
+                    if (financialYears != null && financialYears.Any())
                     {
-                        var matchingYear = financialYear.FirstOrDefault
+                        var matchingYear = financialYears.FirstOrDefault
                         (fy =>
                             fy.StartDate.Date <= cp.AccountingPeriod.StartDate &&
                             fy.StartDate.Date <= cp.AccountingPeriod.EndDate &&

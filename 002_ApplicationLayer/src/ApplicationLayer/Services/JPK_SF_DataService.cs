@@ -54,7 +54,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Services
 
                 // W celu obsługi namespace'ów budujemy menedżera przestrzeni nazw z deklaracji w korzeniu dokumentu
 
-                var nsmgr = xdoc.Root.Attributes().Where(a => a.IsNamespaceDeclaration).GroupBy(
+                var namespaces = xdoc.Root.Attributes().Where(a => a.IsNamespaceDeclaration).GroupBy(
                             a => a.Name.Namespace == XNamespace.None ? String.Empty : a.Name.LocalName,
                             a => XNamespace.Get(a.Value)
                         ).ToDictionary(
@@ -64,7 +64,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Services
 
                 XmlNamespaceManager namespaceManager = new XmlNamespaceManager(new NameTable());
 
-                foreach (var n in nsmgr)
+                foreach (var n in namespaces)
                 {
                     namespaceManager.AddNamespace(n.Key, n.Value.NamespaceName);
                 }
@@ -119,8 +119,8 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Services
             {
                 var configRepo = _configRepositoryCache.Get(path);
 
-                string namespaceOfTasksXsd = string.Empty;
-                _xmlConfigRedirectionService.GetRedirection(string.Empty, ref configRepo, ref namespaceOfTasksXsd);
+                string redirectedElementQName = string.Empty;
+                _xmlConfigRedirectionService.GetRedirection(string.Empty, ref configRepo, ref redirectedElementQName);
 
                 _validationParams = configRepo.GetObject<XmlValidationParams>("/XmlValidationParams");
             }

@@ -219,10 +219,10 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Services
 
         private bool GetAdditionalElement(XDocument documentSource, JPK_SF_ImportSourceElementParam elementParam)
         {
-            bool added = false;
+            bool isAdditionalElement = false;
             if (_listMainElementData.Where(e => e.ViewParams.AdditionalElements.Any(a => a.Name.Equals(elementParam.ParentName))).Any())
             {
-                added = true;
+                isAdditionalElement = true;
             }
             else
             {
@@ -232,10 +232,10 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Services
                     elementParam.ElementName = parent.Name.LocalName;
                     elementParam.ElementPath = parent.GetXPath();
                     elementParam.ParentName = parent.Parent.Name.LocalName;
-                    added = true;
+                    isAdditionalElement = true;
                 }
             }
-            return added;
+            return isAdditionalElement;
         }
 
         private bool AddAttachmentElemen(XDocument documentSource, XDocument documentTarget, JPK_SF_ImportSourceElementParam elementParam)

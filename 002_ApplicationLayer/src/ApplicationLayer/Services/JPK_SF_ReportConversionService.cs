@@ -131,8 +131,8 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.Services
             var highestVersionSchemaToApply = highestAvailableSchemaVersions
                 .FirstOrDefault(si => si.Kind.Kind == reportIdent.RodzajJednostki && si.AmountPresentation == reportIdent.StatusPrezentacjiKwot);
 
-            var availibleSchemaForReport = GetConversions(report);
-            return availibleSchemaForReport != null && highestVersionSchemaToApply != null && availibleSchemaForReport.Any(c => c.Version == highestVersionSchemaToApply.Version);
+            var availableConversions = GetConversions(report);
+            return availableConversions != null && highestVersionSchemaToApply != null && availableConversions.Any(c => c.Version == highestVersionSchemaToApply.Version);
         }
     }
 }
