@@ -95,16 +95,16 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.DTO
             return ci;
         }
 
-        private List<CellInfo> Add(XElement e1, XElement e2, XElement e3, IEnumerable<XElemRow> xElemRows)
+        private List<CellInfo> Add(XElement description, XElement fileName, XElement content, IEnumerable<XElemRow> xElemRows)
         {
-            if (e1 == null && e2 == null && e3 == null)
+            if (description == null && fileName == null && content == null)
             {
                 return null;
             }
             JPK_SF_Attachment attachment = new JPK_SF_Attachment();
-            attachment.Description = e1 != null ? e1.Value : string.Empty;
-            attachment.PathName = e2 != null ? e2.Value : string.Empty;
-            attachment.Content = (e3 != null && !string.Equals(e3.Value, FakeContent)) ? e3.Value : string.Empty;
+            attachment.Description = description != null ? description.Value : string.Empty;
+            attachment.PathName = fileName != null ? fileName.Value : string.Empty;
+            attachment.Content = (content != null && !string.Equals(content.Value, FakeContent)) ? content.Value : string.Empty;
             return Add(attachment, xElemRows);
         }
 
@@ -181,7 +181,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.DTO
             return result;
         }
 
-        private void Replace1(XElement parent, XmlGenerator xmlGen)
+        private void ReplaceWithSchemaElements(XElement parent, XmlGenerator xmlGen)
         {
             XmlNamespaceManager xnm = new XmlNamespaceManager(new NameTable());
             XNamespace tnsNS = parent.GetNamespaceOfPrefix("tns");
@@ -274,7 +274,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.DTO
             parent.ReplaceNodes(xs);
         }
 
-        private void Replace2(XElement parent)
+        private void ReplaceWithConfigElements(XElement parent)
         {
             XmlNamespaceManager ns = new XmlNamespaceManager(new NameTable());
             XNamespace tnsNS = parent.GetNamespaceOfPrefix("tns");
@@ -372,11 +372,11 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.DTO
         {
             if (!string.IsNullOrEmpty(Definition.XmlElement))
             {
-                Replace1(parent, xmlGen);
+                ReplaceWithSchemaElements(parent, xmlGen);
             }
             else
             {
-                Replace2(parent);
+                ReplaceWithConfigElements(parent);
             }
         }
 
