@@ -14,7 +14,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
     {
         private readonly IJPK_SFSchemaRepository _schemaRepository;
         private readonly Dictionary<string, IXMLConfigRepository> _cache = new Dictionary<string, IXMLConfigRepository>();
-        private readonly MemoryCache _cache2 = new MemoryCache(typeof(XmlConfigRepositoryCache).FullName);
+        private readonly MemoryCache _directoriesCache = new MemoryCache(typeof(XmlConfigRepositoryCache).FullName);
 
         public XmlConfigRepositoryCache(IJPK_SFSchemaRepository schemaRepository)
         {
@@ -45,7 +45,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
                     foreach (var dir in GetConfigsDirectoriesForAvailableVersionsDescending())
                     {
                         if (string.IsNullOrEmpty(fileVersion) 
-                            || String.Compare(GetConfigDirectoryFileVersionInt(dir), fileVersion) <= 0
+                            || String.Compare(GetConfigDirectoryFileVersion(dir), fileVersion) <= 0
                             )
                         {
                             var path = Path.Combine(dir, fileName);
@@ -100,9 +100,9 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
 
         protected List<string> GetConfigsDirectoriesForAvailableVersionsDescending()
         {
-            lock (_cache2)
+            lock (_directoriesCache)
             {
-                var result = _cache2.Get(nameof(GetConfigsDirectoriesForAvailableVersionsDescending)) as List<string>;
+                var result = _directoriesCache.Get(nameof(GetConfigsDirectoriesForAvailableVersionsDescending)) as List<string>;
                 if (result == null)
                 {
                     result = Directory
@@ -110,7 +110,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
                         .OrderByDescending(d => d)
                         .ToList()
                         ;
-                    _cache2.Set(nameof(GetConfigsDirectoriesForAvailableVersionsDescending), result, DateTimeOffset.Now.AddMinutes(1));
+                    _directoriesCache.Set(nameof(GetConfigsDirectoriesForAvailableVersionsDescending), result, DateTimeOffset.Now.AddMinutes(1));
                 }
                 return result;
             }
@@ -123,10 +123,10 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
             if (configPath == null)
                 throw new InvalidOperationException($"Nie znaleziono wersji konfiguracji dla katalogu {directory}");
 
-            return GetConfigDirectoryFileVersionInt(configPath);
+            return GetConfigDirectoryFileVersion(configPath);
         }
 
-        private static string GetConfigDirectoryFileVersionInt(string directory)
+        private static string GetConfigDirectoryFileVersion(string directory)
         {
             return Path.GetFileName(directory);
         }
