@@ -971,7 +971,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
 
             var result = new InitUploadType()
             {
-                DocumentType = (InitUploadTypeDocumentType)(documentType == ControlType.JPK ? 0 : 1),
+                DocumentType = documentType == ControlType.JPK ? InitUploadTypeDocumentType.JPK : InitUploadTypeDocumentType.JPKAH,
                 EncryptionKey = new InitUploadTypeEncryptionKey()
                 {
                     Value = ToBase64(CryptographyHelper.RSAEncrypt(aes256Key, rsaParameters))
