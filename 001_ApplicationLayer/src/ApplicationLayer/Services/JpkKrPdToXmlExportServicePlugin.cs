@@ -168,7 +168,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Services
             //"KR (1) 29.06.2023 KR Księgi rachunkowe"
             string systemCode = naglowek.KodFormularza.kodSystemowy?.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)[0];
 
-            JpkReportRecord result = new JpkReportRecord
+            return new JpkReportRecord
             {
                 Control = jpkKrPdExportParams.ControlType,
                 CreatedDate = naglowek.DataWytworzeniaJPK,
@@ -185,8 +185,6 @@ namespace PrilaDex.JPK.ApplicationLayer.Services
                 ContainsDeclaration = jpkKrPdExportParams.IncludeDeclarationData,
                 ContainsEvidence = jpkKrPdExportParams.IncludeEvidenceData
             };
-
-            return result;
         }
 
         private void AddZOiSDataToStream(JpkKrPdExportParams jpkKrPdExportParams, StreamWriter streamWriter, ZOiSType zOiSType, WorkingContext workingContext)
@@ -209,7 +207,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Services
 
                 foreach (TZOiSBase tZOisBase in tZOiSBaseCollection)
                 {
-                    if (propertyInfo == null || propertyInfo == null)
+                    if (propertyInfo == null)
                         return;
                     propertyInfo.SetValue(tZois, new List<TZOiSBase> { tZOisBase } );
                     SerializeZOiSToStream(streamWriter, zOiSType, tZois);
