@@ -182,10 +182,10 @@ namespace PrilaDex.JPK.ApplicationLayer.Serializers
 
         public void ReadElements()
         {
-            string resMnan = SerializerResource.ResourceManager.GetString(schemaName);
+            string schemaXml = SerializerResource.ResourceManager.GetString(schemaName);
 
             XmlDocument doc = new XmlDocument();
-            doc.LoadXml(resMnan);
+            doc.LoadXml(schemaXml);
 
             XmlNamespaceManager xmlnsManager = new XmlNamespaceManager(doc.NameTable);
             xmlnsManager.AddNamespace(xsdPrefix, XsdNamespace);
@@ -272,10 +272,10 @@ namespace PrilaDex.JPK.ApplicationLayer.Serializers
 
         public virtual void ReadPodmiot()
         {
-            string resMnan = SerializerResource.ResourceManager.GetString(GetXmlPodmiotStrukturaDanych());
+            string schemaXml = SerializerResource.ResourceManager.GetString(GetXmlPodmiotStrukturaDanych());
 
             XmlDocument doc = new XmlDocument();
-            doc.LoadXml(resMnan);
+            doc.LoadXml(schemaXml);
             XmlNamespaceManager xmlnsManager = new XmlNamespaceManager(doc.NameTable);
             xmlnsManager.AddNamespace(xsdPrefix, XsdNamespace);
 
@@ -311,10 +311,10 @@ namespace PrilaDex.JPK.ApplicationLayer.Serializers
 
         public virtual void ReadNaglowek()
         {
-            string resMnan = SerializerResource.ResourceManager.GetString(schemaName);
+            string schemaXml = SerializerResource.ResourceManager.GetString(schemaName);
 
             XmlDocument doc = new XmlDocument();
-            doc.LoadXml(resMnan);
+            doc.LoadXml(schemaXml);
             XmlNamespaceManager xmlnsManager = new XmlNamespaceManager(doc.NameTable);
             xmlnsManager.AddNamespace(xsdPrefix, XsdNamespace);
 
@@ -390,10 +390,10 @@ namespace PrilaDex.JPK.ApplicationLayer.Serializers
 
         protected void ReadSimpleType(string schema, string nameSpace)
         {
-            string resMnan = SerializerResource.ResourceManager.GetString(schema);
+            string schemaXml = SerializerResource.ResourceManager.GetString(schema);
 
             XmlDocument doc = new XmlDocument();
-            doc.LoadXml(resMnan);
+            doc.LoadXml(schemaXml);
             XmlNamespaceManager xmlnsManager = new XmlNamespaceManager(doc.NameTable);
             xmlnsManager.AddNamespace(xsdPrefix, XsdNamespace);
 

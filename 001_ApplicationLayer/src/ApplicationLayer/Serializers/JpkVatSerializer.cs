@@ -17,10 +17,10 @@ namespace PrilaDex.JPK.ApplicationLayer.Serializers
         {
             CreateJpkReader(chooser);
             SetSchemaName();
-            string resMnan = SerializerResource.ResourceManager.GetString(schemaName);
+            string schemaXml = SerializerResource.ResourceManager.GetString(schemaName);
 
             XmlDocument doc = new XmlDocument();
-            doc.LoadXml(resMnan);
+            doc.LoadXml(schemaXml);
 
             XmlNode xsdNamespaceUrl = doc.DocumentElement.Attributes.GetNamedItem("xmlns:xsd");
 
