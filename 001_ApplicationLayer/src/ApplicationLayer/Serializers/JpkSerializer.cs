@@ -297,11 +297,11 @@ namespace PrilaDex.JPK.ApplicationLayer.Serializers
         {
             var podmiot1 = new JpkSerializer(this) { Name = "Podmiot1" };
             
-            JpkSerializer identyfikatorPodmiotu = new JpkSerializer(podmiot1, tnsPrefix) { JpkType = JpkSimpleType.String, Name = "NIP" };
-            podmiot1.Elements.Add(identyfikatorPodmiotu.Name, identyfikatorPodmiotu);
+            JpkSerializer nip = new JpkSerializer(podmiot1, tnsPrefix) { JpkType = JpkSimpleType.String, Name = "NIP" };
+            podmiot1.Elements.Add(nip.Name, nip);
 
-            JpkSerializer adresPodmiotu = new JpkSerializer(podmiot1, tnsPrefix) { JpkType = JpkSimpleType.String, Name = "PelnaNazwa" };
-            podmiot1.Elements.Add(adresPodmiotu.Name, adresPodmiotu);
+            JpkSerializer pelnaNazwa = new JpkSerializer(podmiot1, tnsPrefix) { JpkType = JpkSimpleType.String, Name = "PelnaNazwa" };
+            podmiot1.Elements.Add(pelnaNazwa.Name, pelnaNazwa);
 
             JpkSerializer email = new JpkSerializer(podmiot1, tnsPrefix) { JpkType = JpkSimpleType.String, Name = "Email", IsNullable = true };
             podmiot1.Elements.Add(email.Name, email);
