@@ -107,9 +107,9 @@ namespace PrilaDex.JPK.ApplicationLayer.Domain
         public void AddNewArchivalPath(string newPath)
         {
             var settings = ReadSettings();
-            var tggPath = settings.DocumentsPath;
-            if (!string.IsNullOrEmpty(tggPath) && newPath.StartsWith(tggPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.InvariantCultureIgnoreCase))
-                newPath = tggPath;
+            var documentsPath = settings.DocumentsPath;
+            if (!string.IsNullOrEmpty(documentsPath) && newPath.StartsWith(documentsPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.InvariantCultureIgnoreCase))
+                newPath = documentsPath;
 
             var founded = settings.DocumentsPathsArchivalList.Where(a => String.Compare(newPath, a.Path, StringComparison.InvariantCultureIgnoreCase) == 0).FirstOrDefault();
             if (founded == null)
