@@ -40,11 +40,11 @@ namespace PrilaDex.JPK.ApplicationLayer.Services
 
                 progress?.Invoke(50, "Generowanie pliku podglądu XLSX", MessageType.Information);
 
-                var jpkToReportReportService = _serviceFactory.Resolve<IJpkReportToExcelExportServicePlugin>(exportParams.Type.ToString());
+                var excelExportPlugin = _serviceFactory.Resolve<IJpkReportToExcelExportServicePlugin>(exportParams.Type.ToString());
 
-                if (jpkToReportReportService != null && jpkToReportReportService.SupportedReportType == exportParams.Type)
+                if (excelExportPlugin != null && excelExportPlugin.SupportedReportType == exportParams.Type)
                 {
-                    jpkToReportReportService.ExportReportToExcel(xmlReader, xlsxStream);
+                    excelExportPlugin.ExportReportToExcel(xmlReader, xlsxStream);
                     progress?.Invoke(100, "Pomyślnie wygenerowano plik podglądu XLSX", MessageType.Information);
                 }
                 else
