@@ -48,7 +48,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Helpers
                 WriteFreezeHeaderRows(writer, freezeRows);
             }
 
-            Columns columns = PrepareWorksheetColumns(sheetColumns.Values.Select(v => v.Item2).ToList());
+            Columns columns = PrepareWorksheetColumns(sheetColumns.Values.Select(v => v.type).ToList());
             writer.WriteElement(columns);
 
             writer.WriteStartElement(new SheetData());
@@ -56,7 +56,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Helpers
 
             foreach (var col in sheetColumns)
             {
-                Cell c = CreateHeaderCell(col.Value.Item1 + 1, 1, col.Key);
+                Cell c = CreateHeaderCell(col.Value.index + 1, 1, col.Key);
                 writer.WriteElement(c);
             }
 
@@ -158,7 +158,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Helpers
                 }
             }
 
-            foreach (var col in sheetColumns.OrderBy(c => c.Value.Item1).ToList())
+            foreach (var col in sheetColumns.OrderBy(c => c.Value.index).ToList())
             {
                 if (cells.TryGetValue(col.Key, out Cell cell))
                 {
@@ -192,8 +192,8 @@ namespace PrilaDex.JPK.ApplicationLayer.Helpers
             if (subtree.NodeType == XmlNodeType.Text)
             {   
                 var column = sheetColumns[elem];
-                object value = XmlConverter.ToType(subtree.Value, column.Item2);
-                uint colIndex = column.Item1 + 1;
+                object value = XmlConverter.ToType(subtree.Value, column.type);
+                uint colIndex = column.index + 1;
                 return (elem, CreateCell(colIndex, rowIndex, value, altBkgColor));
             }
 
