@@ -42,7 +42,7 @@ namespace PrilaDex.JPK.ApplicationLayer.Services
 			uint sheetId = 1;
 			uint rowIndex = 1;
 
-			uint sheetWritedRows = 0;
+			uint sheetPartNumber = 0;
 
 			OpenXmlWriter writer = null;
 			SheetColumns sheetColumns = null;
@@ -72,18 +72,18 @@ namespace PrilaDex.JPK.ApplicationLayer.Services
 							sheetName = eleName;
 							if (fixedPart)
 							{
-								sheetWritedRows++;
-								actualSheetName = $"{sheetName}_{sheetWritedRows}";
+								sheetPartNumber++;
+								actualSheetName = $"{sheetName}_{sheetPartNumber}";
 							}
 							else
 							{
-								sheetWritedRows = 0;
+								sheetPartNumber = 0;
 								actualSheetName = sheetName;
 							}
 
 							sheetColumns = GetSheetColumns(sheetName);
-							uint sheetViewHeight = (sheetName == FieldNameDziennik || sheetName.StartsWith(FieldNameZOiS) || sheetName == FieldNameKontrahent) ? 1u : 0u;
-							writer = OpenXmlSaxHelper.WriteStartSheet(workbookPart, sheets, sheetColumns, actualSheetName, sheetId, sheetName == FieldNameDziennik, sheetViewHeight);
+							uint freezeRows = (sheetName == FieldNameDziennik || sheetName.StartsWith(FieldNameZOiS) || sheetName == FieldNameKontrahent) ? 1u : 0u;
+							writer = OpenXmlSaxHelper.WriteStartSheet(workbookPart, sheets, sheetColumns, actualSheetName, sheetId, sheetName == FieldNameDziennik, freezeRows);
 							// skip first row
 							rowIndex = 1;
 							// new worksheet id
