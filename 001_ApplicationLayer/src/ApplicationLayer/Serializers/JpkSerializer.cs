@@ -182,10 +182,10 @@ namespace PrilaDex.JPK.ApplicationLayer.Serializers
 
         public void ReadElements()
         {
-            string resMnan = SerializerResource.ResourceManager.GetString(schemaName);
+            string schemaXml = SerializerResource.ResourceManager.GetString(schemaName);
 
             XmlDocument doc = new XmlDocument();
-            doc.LoadXml(resMnan);
+            doc.LoadXml(schemaXml);
 
             XmlNamespaceManager xmlnsManager = new XmlNamespaceManager(doc.NameTable);
             xmlnsManager.AddNamespace(xsdPrefix, XsdNamespace);
@@ -272,10 +272,10 @@ namespace PrilaDex.JPK.ApplicationLayer.Serializers
 
         public virtual void ReadPodmiot()
         {
-            string resMnan = SerializerResource.ResourceManager.GetString(GetXmlPodmiotStrukturaDanych());
+            string schemaXml = SerializerResource.ResourceManager.GetString(GetXmlPodmiotStrukturaDanych());
 
             XmlDocument doc = new XmlDocument();
-            doc.LoadXml(resMnan);
+            doc.LoadXml(schemaXml);
             XmlNamespaceManager xmlnsManager = new XmlNamespaceManager(doc.NameTable);
             xmlnsManager.AddNamespace(xsdPrefix, XsdNamespace);
 
@@ -297,11 +297,11 @@ namespace PrilaDex.JPK.ApplicationLayer.Serializers
         {
             var podmiot1 = new JpkSerializer(this) { Name = "Podmiot1" };
             
-            JpkSerializer identyfikatorPodmiotu = new JpkSerializer(podmiot1, tnsPrefix) { JpkType = JpkSimpleType.String, Name = "NIP" };
-            podmiot1.Elements.Add(identyfikatorPodmiotu.Name, identyfikatorPodmiotu);
+            JpkSerializer nip = new JpkSerializer(podmiot1, tnsPrefix) { JpkType = JpkSimpleType.String, Name = "NIP" };
+            podmiot1.Elements.Add(nip.Name, nip);
 
-            JpkSerializer adresPodmiotu = new JpkSerializer(podmiot1, tnsPrefix) { JpkType = JpkSimpleType.String, Name = "PelnaNazwa" };
-            podmiot1.Elements.Add(adresPodmiotu.Name, adresPodmiotu);
+            JpkSerializer pelnaNazwa = new JpkSerializer(podmiot1, tnsPrefix) { JpkType = JpkSimpleType.String, Name = "PelnaNazwa" };
+            podmiot1.Elements.Add(pelnaNazwa.Name, pelnaNazwa);
 
             JpkSerializer email = new JpkSerializer(podmiot1, tnsPrefix) { JpkType = JpkSimpleType.String, Name = "Email", IsNullable = true };
             podmiot1.Elements.Add(email.Name, email);
@@ -311,10 +311,10 @@ namespace PrilaDex.JPK.ApplicationLayer.Serializers
 
         public virtual void ReadNaglowek()
         {
-            string resMnan = SerializerResource.ResourceManager.GetString(schemaName);
+            string schemaXml = SerializerResource.ResourceManager.GetString(schemaName);
 
             XmlDocument doc = new XmlDocument();
-            doc.LoadXml(resMnan);
+            doc.LoadXml(schemaXml);
             XmlNamespaceManager xmlnsManager = new XmlNamespaceManager(doc.NameTable);
             xmlnsManager.AddNamespace(xsdPrefix, XsdNamespace);
 
@@ -390,10 +390,10 @@ namespace PrilaDex.JPK.ApplicationLayer.Serializers
 
         protected void ReadSimpleType(string schema, string nameSpace)
         {
-            string resMnan = SerializerResource.ResourceManager.GetString(schema);
+            string schemaXml = SerializerResource.ResourceManager.GetString(schema);
 
             XmlDocument doc = new XmlDocument();
-            doc.LoadXml(resMnan);
+            doc.LoadXml(schemaXml);
             XmlNamespaceManager xmlnsManager = new XmlNamespaceManager(doc.NameTable);
             xmlnsManager.AddNamespace(xsdPrefix, XsdNamespace);
 
