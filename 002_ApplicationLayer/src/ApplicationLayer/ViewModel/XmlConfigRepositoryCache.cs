@@ -45,7 +45,7 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
                     foreach (var dir in GetConfigsDirectoriesForAvailableVersionsDescending())
                     {
                         if (string.IsNullOrEmpty(fileVersion) 
-                            || String.Compare(GetConfigDirectoryFileVersion(dir), fileVersion) <= 0
+                            || String.Compare(GetConfigDirectoryFileVersionInt(dir), fileVersion) <= 0
                             )
                         {
                             var path = Path.Combine(dir, fileName);
@@ -123,10 +123,10 @@ namespace PrilaDex.JPK_SF.ApplicationLayer.ViewModel
             if (configPath == null)
                 throw new InvalidOperationException($"Nie znaleziono wersji konfiguracji dla katalogu {directory}");
 
-            return GetConfigDirectoryFileVersion(configPath);
+            return GetConfigDirectoryFileVersionInt(configPath);
         }
 
-        private static string GetConfigDirectoryFileVersion(string directory)
+        private static string GetConfigDirectoryFileVersionInt(string directory)
         {
             return Path.GetFileName(directory);
         }
